@@ -1,0 +1,10 @@
+namespace Amulet.Physics2D
+{
+    /// <summary>
+    /// Layer masks for physics collision.
+    /// </summary>
+    public interface ICollisionMatrix
+    {
+        int[] GetMasks();
+    }
+}

@@ -31,14 +31,14 @@ namespace Amulet
 			ServiceLocator.Init();
 			
 			// register services 
-			ServiceLocator.Global.Register(_inputManager);
+			ServiceLocator.Current.Register(_inputManager);
 			
 			return this;
 		}
 
 		public virtual void Dispose()
 		{
-			ServiceLocator.Global.UnregisterAll();
+			ServiceLocator.Current.UnregisterAll();
 		}
 
 		protected virtual InputMap CreateInputMap()

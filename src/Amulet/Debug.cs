@@ -18,7 +18,7 @@ namespace Amulet
         /// </summary>
         public static void InitInput()
         {
-            var inputManager = ServiceLocator.Global.Get<InputManager>();
+            var inputManager = ServiceLocator.Current.Get<InputManager>();
             
             var testButtonColliders = new InputEvent()
             {

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 
 namespace Amulet {
     /// <summary>
-    /// One service per type. Global and each scope are separate instances, so scoped services are
-    /// not visible through Global.
+    /// One service per type. Current and each scope are separate instances, so scoped services are
+    /// not visible through Current.
     /// </summary>
     public class ServiceLocator {
-        public static ServiceLocator Global { get; private set; }
+        public static ServiceLocator Current { get; private set; }
 
         private readonly Dictionary<Type, object> _services = new();
         private static readonly Dictionary<Type, ServiceLocator> _scopedLocators = new();
@@ -15,7 +15,7 @@ namespace Amulet {
         private static bool _isInited;
 
         /// <summary>
-        /// Global stays null until Init runs; a second call only logs and keeps the first instance.
+        /// Current stays null until Init runs; a second call only logs and keeps the first instance.
         /// </summary>
         public static void Init() {
             if (_isInited) {
@@ -23,7 +23,7 @@ namespace Amulet {
                 return;
             }
 
-            Global = new ServiceLocator();
+            Current = new ServiceLocator();
             _isInited = true;
         }
         

@@ -107,7 +107,7 @@ namespace Amulet.Physics2D {
         /// passes 0b111 but not 0b011.
         /// </summary>
         private bool LayerMaskCheck(int layerA, int layerB) {
-            var combined = (1 << layerA) + (1 << layerB);
+            var combined = (1 << layerA) | (1 << layerB);
             foreach (var mask in _collisionMatrix.GetMasks()) {
                 if ((combined | mask) == mask) return true;
             }

@@ -321,7 +321,7 @@ public class BaseConstruction : MonoBehaviour
         // reports missing inputs or space before missing fuel.
         if (IsMaintainable && MaintenanceTimeLeft.Value < 0)
         {
-            ProductionStatusMessageType statusMessage = GraphManager.Instance().IsConstructionInsideStorageRadius(this) ? ProductionStatusMessageType.NoFuelAtStorage : ProductionStatusMessageType.NoFuelWithoutStorage;
+            ProductionStatusMessageType statusMessage = GraphManager.Instance().IsConstructionInsideStorageRadius(this) ? ProductionStatusMessageType.NoMaintenance : ProductionStatusMessageType.OutOfStorageRadius;
             SetProductionStatus(ProductionStatusType.NoMaintenance, statusMessage);
             return;
         }

@@ -12,7 +12,6 @@ using CALLENEX.TilemapDB;
 using Newtonsoft.Json;
 using TMPro;
 using Tokyo;
-using Tokyo.Helper;
 using Tokyo.Math;
 using UniRx;
 using UnityEngine;
@@ -759,7 +758,7 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         _forEfficiencyCheckTickLeft = OVERLAP_EFFICIENCY_CHECK_FREQ;
         
         List<BaseRenovationResourceZonesConstruction> constructions =
-            _graphData.GetConstructionByTypeInLocation<BaseRenovationResourceZonesConstruction>(Location);
+            _graphData.GetConstructionByTypeInLocation<BaseRenovationResourceZonesConstruction>(Location).ToList();
         // The check area is the spline bounds widened by 10 units on x and y, so constructions
         // near the link count as well as ones it crosses.
         foreach (BaseRenovationResourceZonesConstruction construction in constructions.Where(

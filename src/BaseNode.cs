@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CALLENEX.Audio;
 using CALLENEX.Graph;
+using CALLENEX.Data;
 using CALLENEX.Input;
 using CALLENEX.Quests;
 using CALLENEX.TilemapDB;
@@ -11,7 +12,6 @@ using Tokyo;
 using Tokyo.Math;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// A draggable building on the grid. A drop that overlaps a node, a link or an unrenovated resource

@@ -182,7 +182,7 @@ public static class DataManager
     public static List<StuffType> GetCurrentLocationOutGameplayNodesStuff()
     {
         List<StuffType> stuffTyps = new List<StuffType>();
-        List<BaseConstruction> gameplayNodes = GraphManager.Instance().GetCurrentLocationGameplayNodes();
+        List<BaseConstruction> gameplayNodes = GraphManager.Instance().GetCurrentLocationGameplayNodes().ToList();
 
         foreach (var node in gameplayNodes)
         {

@@ -9,7 +9,6 @@ using Tokyo.Command;
 using Newtonsoft.Json;
 using CALLENEX.Services;
 using CALLENEX;
-using CALLENEX.VersioningSystem;
 using Backtrace.Unity.Model;
 
 public class GameManager : MBSingletonDD<GameManager>

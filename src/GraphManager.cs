@@ -3,7 +3,6 @@ using System.Linq;
 using Cinemachine;
 using Dreamteck.Splines;
 using CALLENEX.Data;
-using CALLENEX.Extensions;
 using CALLENEX.Input;
 using CALLENEX.Quests;
 using CALLENEX.Research;

@@ -1,4 +1,3 @@
-using Infrastructure;
 using Tokyo;
 using Tokyo.Math;
 using UnityEngine;

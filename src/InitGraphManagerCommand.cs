@@ -16,14 +16,14 @@ public class InitGraphManagerCommand : BaseCommand
     private readonly CameraManager _cameraManager;
     private readonly Func<LevelSaveSchema> _saveSchemaCallback;
 
-    public InitGraphManagerCommand(LoadFromSaveParams loadFromSaveParams, UIManager uiManager, AchievementsManager achievementsManager, AnalyticsManager analyticsManager, CameraManager cameraManager, Func<LevelSaveSchema> saveSchemaCallback)
+    public InitGraphManagerCommand(LoadFromSaveParams loadParams, UIManager uiManager, AchievementsManager achievementsManager, AnalyticsManager analyticsManager, CameraManager cameraManager, Func<LevelSaveSchema> saveSchema)
     {
-        _loadFromSaveParams = loadFromSaveParams;
+        _loadFromSaveParams = loadParams;
         _uiManager = uiManager;
         _achievementsManager = achievementsManager;
         _analyticsManager = analyticsManager;
         _cameraManager = cameraManager;
-        _saveSchemaCallback = saveSchemaCallback;
+        _saveSchemaCallback = saveSchema;
     }
 
     protected override void ExecInternal()

@@ -3,7 +3,6 @@ using CALLENEX.Input;
 using Tokyo;
 using Tokyo.Command;
 using Tokyo.Math;
-using Tokyo.Sound;
 using UnityEngine;
 
 /// <summary>

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cinemachine;
 using CALLENEX.Data;
-using CALLENEX.Scripts.Data;
 using Sirenix.Serialization;
-using SpriteShapeExtension;
 using UnityEngine;
 
 /// <summary>

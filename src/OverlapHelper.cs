@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dreamteck.Splines;
-using Infrastructure;
 using Tokyo.Math.Collisions;
 using UnityEngine;
 

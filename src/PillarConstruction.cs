@@ -107,7 +107,7 @@ public class PillarConstruction : BaseConstruction
     /// </summary>
     protected override void TransferStuff(StuffType stuff)
     {
-        var availableTransferLinks = AvailableOutTransferLinks();
+        List<(BaseLink link, StuffType stuff)> availableTransferLinks = AvailableOutTransferLinks();
 
         // Все, что ANY ANY
         var anyAnyLinks = availableTransferLinks.FindAll(i => i.stuff == DataManager.StuffTypes.Any);

@@ -1,5 +1,4 @@
 using System;
-using CALLENEX.Scripts.Utility;
 
 public class PlayerStatisticManager : IMPTService {
     public DateTime? SessionFirstLaunch => _sessionFirstLaunch;

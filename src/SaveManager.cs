@@ -5,8 +5,6 @@ using System.Linq;
 using Amulet.IO;
 using CALLENEX.Quests;
 using CALLENEX.Research;
-using CALLENEX.Scripts.Data;
-using CALLENEX.Scripts.Weather;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -105,7 +103,7 @@ public static class SaveManager {
         
         var jsonSave = FileRing.Read(GetSavePath(saveSlot));
 
-        if (FileRing.GetLatestStatus() != FileIOStatus.Success) {
+        if (FileRing.GetLatestStatus() != IOOperationStatus.OK) {
             return defaultSave;
         }
 
@@ -164,12 +162,12 @@ public static class SaveManager {
             }
             
             DirRing.Create(backupDirPath);
-            if (DirRing.GetLatestStatus() != FileIOStatus.Success) {
+            if (DirRing.GetLatestStatus() != IOOperationStatus.OK) {
                 return;
             }
 
-            FileRing.Copy(saveFilePath, backupFilePath, overwrite: true);
-            if (FileRing.GetLatestStatus() != FileIOStatus.Success) {
+            FileRing.Copy(saveFilePath, backupFilePath, isOverwrite: true);
+            if (FileRing.GetLatestStatus() != IOOperationStatus.OK) {
                 return;
             }
 

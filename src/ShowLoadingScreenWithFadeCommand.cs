@@ -9,10 +9,10 @@ public class ShowLoadingScreenWithFadeCommand : BaseCommand
     private readonly UIManager _uiManager;
     private readonly bool _isShow;
 
-    public ShowLoadingScreenWithFadeCommand(UIManager uiManager, bool isShow)
+    public ShowLoadingScreenWithFadeCommand(UIManager uiManager, bool isEnable)
     {
         _uiManager = uiManager;
-        _isShow = isShow;
+        _isShow = isEnable;
     }
 
     protected override void ExecInternal()

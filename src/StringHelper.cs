@@ -5,7 +5,7 @@ public static class StringHelper
     /// <summary>
     /// Formats seconds as minutes:seconds. The hour part is dropped, so 3725 seconds gives "02:05".
     /// </summary>
-    public static string ParseTime(float time)
+    public static string ParseTime(this float time)
     {
         var tSpan = TimeSpan.FromSeconds(time);
         

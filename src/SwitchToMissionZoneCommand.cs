@@ -1,5 +1,6 @@
 using CALLENEX;
 using CALLENEX.Quests;
+using Tokyo;
 using Tokyo.Command;
 
 /// <summary>

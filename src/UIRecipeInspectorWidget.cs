@@ -1,6 +1,7 @@
 using System.Linq;
 using I2.Loc;
 using CALLENEX.Graph;
+using Tokyo;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,7 +27,7 @@ public class UIRecipeInspectorWidget : UIBaseInspectorWidget
 
         SetSectionActive(true);
 
-        _recipesRows = CollectionInstantiate.Update(_recipesContainer, _baseConstruction.Config.Recipes, (view, model) =>
+        _recipesRows = CollectionInstantiate.Update(_recipesContainer, _baseConstruction.Config.Recipes, (UIRecipesRow view, ProductionRecipe model) =>
         {
             view.Init(_baseConstruction, model);
         }).ToList();

@@ -42,12 +42,12 @@ public class UIRecipesRow : MonoBehaviour
                 ? new List<CostElement>()
                 : recipe.In;
 
-        CollectionInstantiate.Update(_inputStuffContainer, inCosts,   (view, model) =>
+        CollectionInstantiate.Update(_inputStuffContainer, inCosts,   (UIStuffShort view, CostElement model) =>
         {
             InitView(view, model, constructionData.SourceResourceZone);
         });
         
-        CollectionInstantiate.Update(_outputStuffContainer, recipe.Out,  (view, model) =>
+        CollectionInstantiate.Update(_outputStuffContainer, recipe.Out,  (UIStuffShort view, CostElement model) =>
         {
             InitView(view, model, constructionData.SourceResourceZone);
         });
@@ -67,7 +67,7 @@ public class UIRecipesRow : MonoBehaviour
     /// </summary>
     public List<UIStuffShort> Init(ConstructionData constructionData)
     {
-        var allRows = CollectionInstantiate.Update(_inputStuffContainer, constructionData.MaintenanceCost,   (view, model) =>
+        var allRows = CollectionInstantiate.Update(_inputStuffContainer, constructionData.MaintenanceCost,   (UIStuffShort view, CostElement model) =>
         {
             InitView(view, model, constructionData.SourceResourceZone);
         });

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALLENEX.Audio;
-using CALLENEX.Bridge;
 using CALLENEX.Quests;
 using UnityEngine;
-using CALLENEX.Managers;
 using CALLENEX.Research;
-using CALLENEX.Tiers;
 
 namespace CALLENEX.Data
 {

@@ -1,12 +1,8 @@
 using Cinemachine;
 using CALLENEX.Graph;
-using CALLENEX.Graph.Production;
 using UniRx;
 using UnityEngine;
-using Game;
-using CALLENEX.Interfaces;
 using CALLENEX.Quests;
-using CALLENEX.SaveLoad.Schema;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using CALLENEX.Interfaces;
 using UnityEngine;
 
 

@@ -13,7 +13,7 @@ namespace CALLENEX.Data
             if (_defaultValue >= 0)
                 return _defaultValue;
 
-            List<string> languages = LocalizationManager.GetAllLanguages(true);
+            List<string> languages = I2.Loc.LocalizationManager.GetAllLanguages(true);
 
             string systemLanguage = Application.systemLanguage.ToString();
 

@@ -1,5 +1,4 @@
 using UnityEngine.Serialization;
-using CALLENEX.Utilities;
 using UnityEngine;
 
 namespace CALLENEX.Data

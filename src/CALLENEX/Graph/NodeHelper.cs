@@ -18,7 +18,7 @@ namespace CALLENEX.Graph
         }
         
         
-        public static int ConvertEfficiencyToPercent(float efficiency)
+        public static int ConvertEfficiencyToPercent(this float efficiency)
         {
             // The value is clamped and floored, so 0.999 gives 99 and 1.5 gives 100.
             return Mathf.FloorToInt(Mathf.Clamp01(efficiency) * 100f);

@@ -83,7 +83,7 @@ namespace CALLENEX.Graph
         /// Returns a clip range centred on the spline that removes offset length in total, half at
         /// each end; for example, length 10 with offset 2 gives 0.1..0.9.
         /// </summary>
-        public static Vector2 GetClipRangeByOffset(float fullLength, float offset)
+        public static Vector2 GetClipRangeByOffset(float fullLength, float offset = 1f)
         {
             float min           = Mathf.Clamp01((fullLength - offset) / fullLength);
             

@@ -10,7 +10,7 @@ namespace CALLENEX.Graph
         /// <summary>
         /// Z is dropped: the result has z min 0 and depth 0.
         /// </summary>
-        public static BoundsInt Encapsulate(BoundsInt bounds1, BoundsInt bounds2)
+        public static BoundsInt Encapsulate(this BoundsInt bounds1, BoundsInt bounds2)
         {
             int    minX = Math.Min(bounds1.min.x, bounds2.min.x);
             int    minY = Math.Min(bounds1.min.y, bounds2.min.y);
@@ -50,7 +50,7 @@ namespace CALLENEX.Graph
         /// Unlike the int overload, this one pads both sides by the same amount and returns a
         /// centre and size.
         /// </summary>
-        public static Bounds CreateBoundsFromPoints(SplineSample[] positions, int extension)
+        public static Bounds CreateBoundsFromPoints(SplineSample[] positions, int extension = 0)
         {
             if (positions == null || positions.Length == 0)
             {

@@ -108,7 +108,7 @@ namespace CALLENEX.Graph
         public override void ConnectQuestEvent(QuestManager questManager)
         {
             questManager.SendEvent(QuestEventType.ConnectConstructions, new List<BaseDataSO> { (BaseDataSO)_link.InPin.BaseNode.Construction.Config, (BaseDataSO)_link.OutPin.BaseNode.Construction.Config }, null);
-            questManager.SendEvent(QuestEventType.ConnectTrainLink, null, DataManager.GraphData.CurrentLocation);
+            questManager.SendEvent(QuestEventType.ConnectTrainLink, (List<BaseDataSO>)null, DataManager.GraphData.CurrentLocation);
         }
 
         public override void SetupComputerPoints()

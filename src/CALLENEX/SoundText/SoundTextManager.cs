@@ -53,7 +53,7 @@ namespace CALLENEX.SoundText
             bool isActive = _activeSoundTexts.Contains(construction);
             // Play starts only on the change to working with default status. Any other status for
             // an active building removes it, and the loop ends after its current run.
-            if (construction.BaseNode.NodeState.State == NodeGeneratorStateType.Work && status == ProductionStatusType.Default && !isActive)
+            if (construction.BaseNode.NodeState.State == NodeGeneratorStateType.Work && status == ProductionStatusType.Normal && !isActive)
             {
                 _activeSoundTexts.Add(construction);
                 Play(construction);

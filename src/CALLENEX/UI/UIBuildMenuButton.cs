@@ -1,4 +1,5 @@
 using I2.Loc;
+using CALLENEX.Data;
 using CALLENEX.Research;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using I2.Loc;
-using CALLENEX.UI.UIWidgets;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,14 +49,14 @@ namespace CALLENEX.UI
 
             base.Open(uiManager, windowParams, windowEvents);
 
-            _anim.Show(false, callback: _ => { OnWindowOpened?.Invoke(); });
+            _anim.Show(false, showComplete: _ => { OnWindowOpened?.Invoke(); });
         }
 
         public override void Close()
         {
             // Widgets are cleaned up and listeners removed only after the hide animation has
             // finished.
-            _anim.Hide(false, callback: _ =>
+            _anim.Hide(false, hideComplete: _ =>
             {
                 OnCloseComplete();
                 base.Close();

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CALLENEX.Grid;
-using CALLENEX.UI.UIWidgets;
 using Tokyo;
 using UniRx;
 using UnityEngine;

@@ -5,7 +5,6 @@ using CALLENEX.Graph;
 using CALLENEX.Quests;
 using CALLENEX.Research;
 using UnityEngine;
-using CALLENEX.Graph.Helpers;
 using Tokyo;
 using UniRx;
 

@@ -1,0 +1,10 @@
+namespace CALLENEX.Graph
+{
+    public enum LinkBehaviourType
+    {
+        None,
+        Common,
+        Train,
+        Water
+    }
+}

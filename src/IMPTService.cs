@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the managers that are registered with the service locator.
+/// </summary>
+public interface IMPTService
+{
+}

@@ -10,6 +10,7 @@ public class FastNoiseLite
 	}
 
 	private const double FractalGain = 0.5;
+	private const double MinWeight = 1e-7;
 	private const double Skew = 0.36602540378443865; // (sqrt(3) - 1) / 2
 	private const double Unskew = 0.21132486540518713; // (3 - sqrt(3)) / 6
 
@@ -35,12 +36,13 @@ public class FastNoiseLite
 	/// <summary>
 	/// About -1..1. With more than one octave, each octave samples at lacunarity times the
 	/// frequency with half the weight and its own seed, and the sum is scaled back into -1..1.
-	/// Coordinates are doubles so that many octaves can't overflow them.
+	/// Coordinates are doubles so that many octaves can't overflow them; octaves whose weight is
+	/// below a float's precision change nothing and are not sampled.
 	/// </summary>
 	public float GetNoise(float x, float y)
 	{
 		double sum = 0, weight = 1, weights = 0, frequency = _frequency;
-		for (int octave = 0; octave < Math.Max(1, _octaves); octave++)
+		for (int octave = 0; octave < Math.Max(1, _octaves) && weight > MinWeight; octave++)
 		{
 			int seed = _seed + octave;
 			double noise = _noiseType == NoiseType.Perlin

@@ -30,7 +30,12 @@ namespace UnityEngine
 
 		internal static bool QuitRequested;
 
-		public static void Quit() => QuitRequested = true;
+		// As the engine does on quit, the prefs are written to disk.
+		public static void Quit()
+		{
+			QuitRequested = true;
+			PlayerPrefs.Save();
+		}
 
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 

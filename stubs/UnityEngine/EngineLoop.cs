@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine's player loop: starts the first scene and steps frames (stand-in-only API).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using UnityEngine.SceneManagement;
 
@@ -60,21 +62,44 @@ namespace UnityEngine
 			return condition();
 		}
 
-		// Start, then frames paced to real time until Application.Quit().
+		// Start, then frames paced to real time until Application.Quit(). The player's pointer: each
+		// line on standard input names a button, clicked once an active, interactable one is on screen.
 		public static void Run(string firstScene)
 		{
+			var clicks = new ConcurrentQueue<string>();
+			new Thread(() =>
+			{
+				string line;
+				while ((line = Console.ReadLine()) != null)
+					clicks.Enqueue(line.Trim());
+			}) { IsBackground = true }.Start();
 			Start(firstScene);
 			var clock = Stopwatch.StartNew();
 			var next = 0.0;
 			while (!Application.QuitRequested)
 			{
 				Step();
+				ClickTyped(clicks);
 				next += FrameTime;
 				var wait = next - clock.Elapsed.TotalSeconds;
 				if (wait > 0)
 					Thread.Sleep(TimeSpan.FromSeconds(wait));
 			}
 		}
+
+		static void ClickTyped(ConcurrentQueue<string> clicks)
+		{
+			if (!clicks.TryPeek(out var name))
+				return;
+			var button = Object.FindObjectsOfType<UI.Button>().FirstOrDefault(b => b.name == name && b.interactable && IsInteractable(b.transform));
+			if (button == null)
+				return;
+			clicks.TryDequeue(out _);
+			Debug.Log("[Player] Click: " + name);
+			button.onClick.Invoke();
+		}
+
+		static bool IsInteractable(Transform t) => t == null || (t.GetComponent<CanvasGroup>()?.interactable ?? true) && IsInteractable(t.parent);
 
 		// Destroys every object and scene and clears time, caches and prefs in memory (the hooks stay).
 		public static void Reset()

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using CALLENEX.Composition;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.Boot
+{
+    /// <summary>
+    /// Boots the game as the player does, in the test's process: a reset engine, the game's own scenes
+    /// and persistent data in a temporary folder, stepped frame by frame.
+    /// </summary>
+    public static class GameBoot
+    {
+        /// <summary>
+        /// Enough frames for any wait of the game's own (two minutes at 60 frames a second).
+        /// </summary>
+        public const int MAX_FRAMES = 60 * 120;
+
+        private static readonly StringWriter _errors = new StringWriter();
+
+        /// <summary>
+        /// What the engine logged as errors and exceptions since the last Start.
+        /// </summary>
+        public static string Errors => _errors.ToString();
+
+        public static UIManager UI => Object.FindObjectOfType<UIManager>();
+
+        /// <summary>
+        /// Resets the engine and loads "_root" with persistent data in dataPath, or in a new temporary
+        /// folder when none is given; returns that folder.
+        /// </summary>
+        public static string Start(string dataPath = null)
+        {
+            EngineLoop.Reset();
+            // A boot runs in a new process in the engine; here the game's service locator starts again.
+            typeof(Amulet.ServiceLocator).GetField("_isInited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            _errors.GetStringBuilder().Clear();
+            Console.SetError(_errors);
+            Application.persistentDataPath = dataPath ?? Directory.CreateTempSubdirectory("game-tests-").FullName;
+            GameComposition.RegisterScenes();
+            EngineLoop.Start("_root");
+            return Application.persistentDataPath;
+        }
+
+        /// <summary>
+        /// Steps until the main menu is open. The data-sharing prompt, when it comes, is answered with
+        /// shareData; returns whether it came.
+        /// </summary>
+        public static bool ToMainMenu(bool shareData = true)
+        {
+            var isPromptShown = false;
+            var isOpen = EngineLoop.StepUntil(() =>
+            {
+                var ui = UI;
+                // Answered once the prompt has finished opening.
+                var prompt = ui != null && ui.IsOpenedWindow(WindowType.AgreementsWindow) ? ui.GetWindowByType(WindowType.AgreementsWindow) : null;
+                if (!isPromptShown && prompt != null && prompt.transform.localScale.x >= 1f)
+                {
+                    isPromptShown = true;
+                    prompt.GetComponentInChildren<Toggle>(true).isOn = shareData;
+                    Click(prompt, "Play");
+                }
+
+                return ui != null && ui.IsOpenedWindow(WindowType.MainMenu);
+            }, MAX_FRAMES);
+
+            if (!isOpen)
+            {
+                throw new TimeoutException("The main menu did not open. Errors:\n" + Errors);
+            }
+
+            // The queue's last steps (analytics, cached achievements) run in the frame after the menu opens.
+            EngineLoop.Step(2);
+            return isPromptShown;
+        }
+
+        /// <summary>
+        /// Quits the game as the player does, then boots it again on the same persistent data.
+        /// </summary>
+        public static string Restart()
+        {
+            var dataPath = Application.persistentDataPath;
+            Application.Quit();
+            return Start(dataPath);
+        }
+
+        /// <summary>
+        /// Clicks the button named name under root (inactive ones included, as a test reaches them).
+        /// </summary>
+        public static void Click(Component root, string name)
+        {
+            var button = root.GetComponentsInChildren<Button>(true).FirstOrDefault(i => i.name == name)
+                         ?? throw new ArgumentException($"No button {name} under {root.name}");
+            button.onClick.Invoke();
+        }
+
+        public static T Window<T>(WindowType type) where T : class => UI.GetWindowByType<T>(type);
+    }
+}

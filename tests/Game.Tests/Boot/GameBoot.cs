@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using CALLENEX.Composition;
+using CALLENEX.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -53,30 +54,61 @@ namespace Game.Tests.Boot
         /// </summary>
         public static bool ToMainMenu(bool shareData = true)
         {
+            var prompt = UI.GetWindowByType(WindowType.AgreementsWindow);
+            var isPromptOpened = false;
             var isPromptShown = false;
-            var isOpen = EngineLoop.StepUntil(() =>
+            prompt.OnWindowOpened += () => isPromptOpened = true;
+            Open(WindowType.MainMenu, null, () =>
             {
-                var ui = UI;
                 // Answered once the prompt has finished opening.
-                var prompt = ui != null && ui.IsOpenedWindow(WindowType.AgreementsWindow) ? ui.GetWindowByType(WindowType.AgreementsWindow) : null;
-                if (!isPromptShown && prompt != null && prompt.transform.localScale.x >= 1f)
+                if (isPromptOpened && !isPromptShown)
                 {
                     isPromptShown = true;
                     prompt.GetComponentInChildren<Toggle>(true).isOn = shareData;
                     Click(prompt, "Play");
                 }
-
-                return ui != null && ui.IsOpenedWindow(WindowType.MainMenu);
-            }, MAX_FRAMES);
-
-            if (!isOpen)
-            {
-                throw new TimeoutException("The main menu did not open. Errors:\n" + Errors);
-            }
+            });
 
             // The queue's last steps (analytics, cached achievements) run in the frame after the menu opens.
             EngineLoop.Step(2);
             return isPromptShown;
+        }
+
+        /// <summary>
+        /// Runs act (a click, say), then steps until the window of the given type has finished opening,
+        /// as its own OnWindowOpened tells, calling eachFrame before every step.
+        /// </summary>
+        public static void Open(WindowType type, Action act, Action eachFrame = null)
+        {
+            var window = UI.GetWindowByType(type);
+            var isOpened = false;
+            Action onOpened = () => isOpened = true;
+            window.OnWindowOpened += onOpened;
+            act?.Invoke();
+            var isDone = EngineLoop.StepUntil(() =>
+            {
+                eachFrame?.Invoke();
+                return isOpened;
+            }, MAX_FRAMES);
+            window.OnWindowOpened -= onOpened;
+            if (!isDone)
+            {
+                throw new TimeoutException($"{type} did not open. Errors:\n" + Errors);
+            }
+        }
+
+        /// <summary>
+        /// From the main menu: a new game on the classic map in the given empty slot, through the slot
+        /// menu, stepped until the intro has handed the graph to the player.
+        /// </summary>
+        public static void NewGame(int slot = 0)
+        {
+            Open(WindowType.SelectSaveMenu, () => Click(UI, "SelectSlot"));
+            Click(UI.GetComponentsInChildren<UISelectSaveSlot>(true)[slot], "NewGame");
+            if (!EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, MAX_FRAMES))
+            {
+                throw new TimeoutException("The new game did not start. Errors:\n" + Errors);
+            }
         }
 
         /// <summary>

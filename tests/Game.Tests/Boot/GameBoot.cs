@@ -132,5 +132,40 @@ namespace Game.Tests.Boot
         }
 
         public static T Window<T>(WindowType type) where T : class => UI.GetWindowByType<T>(type);
+
+        /// <summary>
+        /// Moves the mouse over a world point, through the main camera as it stands.
+        /// </summary>
+        public static void MouseAt(Vector2 worldPoint) =>
+            UnityEngine.InputSystem.Mouse.current.position.SetValue(Object.FindObjectOfType<CameraManager>().MainCamera.WorldToScreenPoint(worldPoint));
+
+        /// <summary>
+        /// Places a construction as the player does after clicking its build button: the cursor node
+        /// follows the mouse to the world point (the node's centre), a left click places it, then the
+        /// frames of its construction pass. Returns the working node, or null when the click could not
+        /// place it (the cursor node is then cancelled with Esc).
+        /// </summary>
+        public static BaseNode Place(ConstructionData config, Vector2 center)
+        {
+            var keyboard = UnityEngine.InputSystem.Keyboard.current;
+            var leftButton = UnityEngine.InputSystem.Mouse.current.leftButton;
+            MouseAt(center);
+            GraphManager.Instance().SpawnNode(config);
+            var node = DataManager.GraphData.GetLastCreatedNode(config);
+            EngineLoop.Step();
+            leftButton.Press();
+            EngineLoop.Step();
+            leftButton.Release();
+            if (node == null || node.NodeState.State != NodeGeneratorStateType.UnderConstruction)
+            {
+                keyboard.escapeKey.Press();
+                EngineLoop.Step(2);
+                keyboard.escapeKey.Release();
+                return null;
+            }
+
+            EngineLoop.StepUntil(() => node.IsWorkState, MAX_FRAMES);
+            return node;
+        }
     }
 }

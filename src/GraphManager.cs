@@ -384,7 +384,7 @@ public class GraphManager : MBSingleton<GraphManager>
 
         // The GUID suffix keeps the IDs of nodes built from the same config unique.
         string id = $"{config.ID}_{Guid.NewGuid()}";
-        SpawnNode(SnapPosition(InputManager.MouseScreenPosition), id).NodeState.BuildInit(config);
+        SpawnNode(SnapPosition(InputManager.MouseWorldPosition), id).NodeState.BuildInit(config);
     }
 
     private void SpawnNode(NodeSaveSchema nodeSaveSchema)

@@ -88,7 +88,7 @@ namespace CALLENEX.UI
         private void OnDemolishClick(BaseConstruction construction)
         {
             construction.Demolish();
-            Close();
+            _uiManager.CloseWindow(WindowType.Inspector);
         }
     }
 }

@@ -2,7 +2,10 @@ using System.Linq;
 using CALLENEX.UI;
 using Dreamteck.Splines;
 using Game.Tests.Boot;
+using I2.Loc;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Build
@@ -32,6 +35,81 @@ namespace Game.Tests.Build
             AssertEnds(link);
             Assert.Equal("", GameBoot.Errors);
         }
+
+        [Fact]
+        public void The_inspector_shows_the_widgets_of_the_clicked_construction_with_its_state_and_pauses_and_resumes_it()
+        {
+            Player.NewGame();
+            var inspector = GameBoot.Window<UIInspector>(WindowType.Inspector);
+            var sawmill = Player.Node(Player.SAWMILL).Construction;
+
+            Inspect(sawmill.BaseNode);
+            Assert.Equal(new[] { "WarningWidget", "RecipeWidget", "NodeStorageWidget", "MaintenanceWidget", "TogglesWidget" }, Widgets(inspector));
+            Assert.Equal(sawmill.Config.LocTerm(), Player.Child(inspector, "Title").GetComponent<Localize>().Term);
+            Assert.Equal(sawmill.MaintenanceTimeLeft.Value / 180f, Player.Child(inspector, "MaintenanceWidget").GetComponentInChildren<Slider>().value, 3);
+            Assert.Equal($"{sawmill.IncomeStorage[Player.Config<StuffType>("stuff.wood")]}/5",
+                Player.Child(Player.Child(inspector, "In").transform, "Count").GetComponent<TextMeshProUGUI>().text);
+
+            // The pause toggle stops production and says so; switched back, production goes on.
+            var pause = Player.Child(inspector, "TogglesWidget").GetComponentsInChildren<UISliderTabsElement>();
+            pause.First(i => i.BaseData.ID == "term.on").OnClick();
+            EngineLoop.Step();
+            Assert.Equal(ProductionStatusType.Paused, sawmill.ProductionStatus);
+            Assert.Equal("Terms/term.status.paused", Player.Child(inspector, "WarningWidget").GetComponentInChildren<Localize>().Term);
+            pause.First(i => i.BaseData.ID == "term.off").OnClick();
+            EngineLoop.Step();
+            Assert.NotEqual(ProductionStatusType.Paused, sawmill.ProductionStatus);
+
+            // A storage shows its stock by tier; a mission node offers its way there and cannot be demolished.
+            Inspect(Player.Node(Player.STORAGE));
+            Assert.Equal(new[] { "StorageWidget" }, Widgets(inspector));
+            Assert.True(Player.Child(inspector, "Demolish").activeSelf);
+            Inspect(Player.Node(Player.MOUNTAINS));
+            Assert.Contains("TopButtonsWidget", Widgets(inspector));
+            Assert.Equal("Terms/term.gotomission", Player.Child(inspector, "TopButtonsWidget").GetComponentInChildren<Localize>().Term);
+            Assert.False(Player.Child(inspector, "Demolish").activeSelf);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void Demolishing_takes_away_the_node_and_its_links_gives_back_its_cost_and_leaves_no_window_open()
+        {
+            Player.NewGame();
+            var inspector = GameBoot.Window<UIInspector>(WindowType.Inspector);
+            var sawmill = Player.Node(Player.SAWMILL);
+            var links = sawmill.PinsList.SelectMany(i => i.Links).ToList();
+
+            Inspect(sawmill);
+            GameBoot.Click(inspector, "Demolish");
+            EngineLoop.Step(30);
+            Assert.False(sawmill);
+            Assert.Equal(2, links.Count(i => !i));
+            Assert.Null(Player.Node(Player.SAWMILL));
+            Assert.Equal(12, Player.Stock("stuff.wood"));
+            Assert.Equal(21, Player.Stock("stuff.stone"));
+            Assert.False(inspector.gameObject.activeSelf);
+
+            // With no window left open, Esc opens the pause menu.
+            Assert.False(GameBoot.UI.HasOpenedWindow);
+            GameBoot.Open(WindowType.PauseMenu, () => Player.Input.OnEscDown());
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        /// <summary>
+        /// A click on the node: pressed and released without a move.
+        /// </summary>
+        private static void Inspect(BaseNode node)
+        {
+            GameBoot.MouseAt(node.Center);
+            GameBoot.Open(WindowType.Inspector, () =>
+            {
+                node.OnPointerDown(Player.Left);
+                node.OnPointerUp(Player.Left);
+            });
+        }
+
+        private static string[] Widgets(UIInspector inspector) =>
+            inspector.GetComponentsInChildren<UIBaseInspectorWidget>().Select(i => i.WidgetType.ToString()).ToArray();
 
         /// <summary>
         /// A link runs from its out pin to its in pin.

@@ -65,9 +65,11 @@ namespace Game.Tests.Build
         }
 
         /// <summary>
-        /// The first object named name under root, inactive ones included.
+        /// The object named name nearest under root, inactive ones included.
         /// </summary>
         public static GameObject Child(Component root, string name) =>
-            root.GetComponentsInChildren<Transform>(true).First(i => i.name == name).gameObject;
+            root.GetComponentsInChildren<Transform>(true).Where(i => i.name == name).OrderBy(Depth).First().gameObject;
+
+        private static int Depth(Transform transform) => transform.parent == null ? 0 : 1 + Depth(transform.parent);
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using CALLENEX.Research;
 using CALLENEX.UI;
 using Game.Tests.Boot;
 using TMPro;
@@ -50,6 +51,45 @@ namespace Game.Tests.Build
             Assert.False(menu.gameObject.activeSelf);
             Assert.Equal(NodeGeneratorStateType.Cursor, DataManager.GraphData.GraphNodes.Last().NodeState.State);
             Assert.Equal("construction.sawmill", DataManager.GraphData.GraphNodes.Last().Construction.Config.ID);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void Locked_constructions_are_offered_once_their_quest_or_research_is_done_and_the_variant_switch_picks_among_a_chains_suppliers()
+        {
+            Player.NewHardGame();
+            var menu = GameBoot.Window<UIBuildMenu>(WindowType.BuildMenu);
+            var quickBuild = GameBoot.UI.GetPanelByType(PanelType.QuickBuildPanel);
+            var research = Player.Config<ResearchConfigSO>("research.forester");
+            Player.Input.OnSetGameSpeed3();
+
+            UIBuildMenuButton Suppliers()
+            {
+                GameBoot.Open(WindowType.BuildMenu, () => Player.Input.OnOpenBuildMenu());
+                GameBoot.Click(menu, "construction.sawmill");
+                EngineLoop.Step();
+                return SchemaButtons(menu)[0];
+            }
+
+            // In hard mode the first look at the build menu completes the quests up to the one that unlocks
+            // the pillar and the forester's research.
+            Assert.False(Player.Child(quickBuild, "construction.pillar").activeSelf);
+            var suppliers = Suppliers();
+            Assert.True(Player.Child(quickBuild, "construction.pillar").activeSelf);
+            var variants = suppliers.GetComponentsInChildren<UIBuildMenuButtonSwitcherButton>();
+            Assert.Equal(2, variants.Length);
+            variants[1].GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("construction.forester", suppliers.CurrentConstruction.ID);
+            Assert.False(suppliers.GetComponent<Button>().interactable);
+            Player.Input.OnEscDown();
+
+            GameBoot.Open(WindowType.ResearchMenu, () => Player.Input.OnOpenResearchWindow());
+            GameBoot.UI.GetComponentsInChildren<UIResearchMenuItem>().Single().OnPointerDown(Player.Left);
+            Player.Input.OnEscDown();
+            Assert.True(EngineLoop.StepUntil(() => research.IsComplete, GameBoot.MAX_FRAMES));
+            suppliers = Suppliers();
+            suppliers.GetComponentsInChildren<UIBuildMenuButtonSwitcherButton>()[1].GetComponent<Button>().onClick.Invoke();
+            Assert.True(suppliers.GetComponent<Button>().interactable);
             Assert.Equal("", GameBoot.Errors);
         }
 

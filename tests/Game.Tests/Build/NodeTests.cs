@@ -51,12 +51,12 @@ namespace Game.Tests.Build
                 Player.Child(Player.Child(inspector, "In").transform, "Count").GetComponent<TextMeshProUGUI>().text);
 
             // The pause toggle stops production and says so; switched back, production goes on.
-            var pause = Player.Child(inspector, "TogglesWidget").GetComponentsInChildren<UISliderTabsElement>();
-            pause.First(i => i.BaseData.ID == "term.on").OnClick();
+            var pause = Player.Child(inspector, "TogglesWidget").GetComponent<UITogglesInspectorWidget>();
+            Player.Tab(pause, "term.on").OnClick();
             EngineLoop.Step();
             Assert.Equal(ProductionStatusType.Paused, sawmill.ProductionStatus);
             Assert.Equal("Terms/term.status.paused", Player.Child(inspector, "WarningWidget").GetComponentInChildren<Localize>().Term);
-            pause.First(i => i.BaseData.ID == "term.off").OnClick();
+            Player.Tab(pause, "term.off").OnClick();
             EngineLoop.Step();
             Assert.NotEqual(ProductionStatusType.Paused, sawmill.ProductionStatus);
 
@@ -68,6 +68,28 @@ namespace Game.Tests.Build
             Assert.Contains("TopButtonsWidget", Widgets(inspector));
             Assert.Equal("Terms/term.gotomission", Player.Child(inspector, "TopButtonsWidget").GetComponentInChildren<Localize>().Term);
             Assert.False(Player.Child(inspector, "Demolish").activeSelf);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void A_forester_offers_toggles_that_switch_its_renovation_and_mining_from_the_state_it_has()
+        {
+            Player.NewGame();
+            var forester = GameBoot.Place(Player.Config<ConstructionData>("construction.forester"), new Vector2(40f, 108f)).Construction;
+
+            Inspect(forester.BaseNode);
+            var toggles = GameBoot.Window<UIInspector>(WindowType.Inspector).GetComponentsInChildren<UITogglesInspectorWidgetElement>();
+            Assert.Equal(new[] { "Terms/term.renovation", "Terms/term.mining", "Terms/term.pause" },
+                toggles.Select(i => Player.Child(i, "Label").GetComponent<Localize>().Term));
+
+            // Renovation starts on, so its "on" side changes nothing; mining starts off.
+            Player.Tab(toggles[0], "term.on").OnClick();
+            Assert.True(forester.ToSaveSchema().IsEnableRenovation);
+            Player.Tab(toggles[0], "term.off").OnClick();
+            Player.Tab(toggles[1], "term.on").OnClick();
+            var state = forester.ToSaveSchema();
+            Assert.False(state.IsEnableRenovation);
+            Assert.True(state.IsEnableMining);
             Assert.Equal("", GameBoot.Errors);
         }
 

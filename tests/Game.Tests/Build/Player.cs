@@ -1,6 +1,7 @@
 using System.Linq;
 using CALLENEX.Data;
 using CALLENEX.Input;
+using CALLENEX.UI;
 using Game.Tests.Boot;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -29,6 +30,23 @@ namespace Game.Tests.Build
             GameBoot.ToMainMenu();
             GameBoot.NewGame();
         }
+
+        /// <summary>
+        /// A new game in hard mode, where every quest but the key ones completes at its next event.
+        /// </summary>
+        public static void NewHardGame()
+        {
+            GameBoot.Start();
+            GameBoot.ToMainMenu();
+            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(GameBoot.UI, "SelectSlot"));
+            var slot = GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>()[0];
+            Tab(Child(slot, "GameModeTabs").transform, "term.gamemode.hard").OnClick();
+            GameBoot.Click(slot, "NewGame");
+            EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && GameBoot.UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES);
+        }
+
+        public static UISliderTabsElement Tab(Component tabs, string id) =>
+            tabs.GetComponentsInChildren<UISliderTabsElement>().First(i => i.BaseData.ID == id);
 
         public static BaseNode Node(string id) => DataManager.GraphData.GetNodeByEntityID(id);
 

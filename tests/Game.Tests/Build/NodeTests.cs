@@ -63,6 +63,8 @@ namespace Game.Tests.Build
             // A storage shows its stock by tier; a mission node offers its way there and cannot be demolished.
             Inspect(Player.Node(Player.STORAGE));
             Assert.Equal(new[] { "StorageWidget" }, Widgets(inspector));
+            var planks = inspector.GetComponentsInChildren<UIStuffRow>().Single(i => i.SType.ID == "stuff.oakplank");
+            Assert.StartsWith($"{Player.Stock("stuff.oakplank")}/", Player.Child(planks, "Count").GetComponent<TextMeshProUGUI>().text);
             Assert.True(Player.Child(inspector, "Demolish").activeSelf);
             Inspect(Player.Node(Player.MOUNTAINS));
             Assert.Contains("TopButtonsWidget", Widgets(inspector));

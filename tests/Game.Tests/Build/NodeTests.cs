@@ -47,8 +47,7 @@ namespace Game.Tests.Build
             Assert.Equal(new[] { "WarningWidget", "RecipeWidget", "NodeStorageWidget", "MaintenanceWidget", "TogglesWidget" }, Widgets(inspector));
             Assert.Equal(sawmill.Config.LocTerm(), Player.Child(inspector, "Title").GetComponent<Localize>().Term);
             Assert.Equal(sawmill.MaintenanceTimeLeft.Value / 180f, Player.Child(inspector, "MaintenanceWidget").GetComponentInChildren<Slider>().value, 3);
-            Assert.Equal($"{sawmill.IncomeStorage[Player.Config<StuffType>("stuff.wood")]}/5",
-                Player.Child(Player.Child(inspector, "In").transform, "Count").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal($"{sawmill.IncomeStorage[Player.Config<StuffType>("stuff.wood")]}/5", Count(inspector, "stuff.wood"));
 
             // The pause toggle stops production and says so; switched back, production goes on.
             var pause = Player.Child(inspector, "TogglesWidget").GetComponent<UITogglesInspectorWidget>();
@@ -63,8 +62,7 @@ namespace Game.Tests.Build
             // A storage shows its stock by tier; a mission node offers its way there and cannot be demolished.
             Inspect(Player.Node(Player.STORAGE));
             Assert.Equal(new[] { "StorageWidget" }, Widgets(inspector));
-            var planks = inspector.GetComponentsInChildren<UIStuffRow>().Single(i => i.SType.ID == "stuff.oakplank");
-            Assert.StartsWith($"{Player.Stock("stuff.oakplank")}/", Player.Child(planks, "Count").GetComponent<TextMeshProUGUI>().text);
+            Assert.StartsWith($"{Player.Stock("stuff.oakplank")}/", Count(inspector, "stuff.oakplank"));
             Assert.True(Player.Child(inspector, "Demolish").activeSelf);
             Inspect(Player.Node(Player.MOUNTAINS));
             Assert.Contains("TopButtonsWidget", Widgets(inspector));
@@ -131,6 +129,9 @@ namespace Game.Tests.Build
                 node.OnPointerUp(Player.Left);
             });
         }
+
+        private static string Count(UIInspector inspector, string stuff) => Player.Child(inspector.GetComponentsInChildren<UIStuffRow>()
+            .Single(i => i.SType.ID == stuff), "Count").GetComponent<TextMeshProUGUI>().text;
 
         private static string[] Widgets(UIInspector inspector) =>
             inspector.GetComponentsInChildren<UIBaseInspectorWidget>().Select(i => i.WidgetType.ToString()).ToArray();

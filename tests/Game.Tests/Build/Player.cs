@@ -11,8 +11,8 @@ using Object = UnityEngine.Object;
 namespace Game.Tests.Build
 {
     /// <summary>
-    /// What the build tests do as the player: a new game, the level's nodes, the stock of the shown
-    /// location, and a left-button gesture on a node.
+    /// What the build tests do as the player: a new game (normal or hard), key presses and node drags;
+    /// and what they look up: the level's nodes, configs, the shown location's stock, UI objects.
     /// </summary>
     internal static class Player
     {

@@ -1,0 +1,45 @@
+using System.Linq;
+using CALLENEX.SoundText;
+using CALLENEX.UI;
+using Game.Tests.Boot;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.World
+{
+    public class SoundTextTests
+    {
+        [Fact]
+        public void A_working_construction_pops_its_sound_text_over_it_until_it_is_paused()
+        {
+            WorldGame.Load(_ => { });
+            var lumberjack = WorldGame.Node("Lumberjack");
+            var manager = Object.FindObjectOfType<SoundTextManager>();
+            SoundTextItem Shown() => manager.GetComponentsInChildren<SoundTextItem>().FirstOrDefault();
+
+            // A recipe started sets its status to normal: its word comes up beside it and fades in.
+            Assert.True(EngineLoop.StepUntil(() => Shown() != null, 600));
+            var item = Shown();
+            var text = item.GetComponentInChildren<TextMeshPro>();
+            Assert.Same(lumberjack.Construction, item.Construction);
+            Assert.Equal("Knock!", text.text);
+            Assert.True(Vector2.Distance(item.transform.position, lumberjack.NodeRect.center) < 4f);
+            Assert.True(EngineLoop.StepUntil(() => text.alpha == 1f, 300));
+
+            // Paused from its inspector meanwhile, it lets the word fade out and go, and shows it no more.
+            GameBoot.Open(WindowType.Inspector, () =>
+            {
+                lumberjack.OnPointerDown(WorldGame.LeftClick);
+                lumberjack.OnPointerUp(WorldGame.LeftClick);
+            });
+            GameBoot.Click(GameBoot.UI.GetComponentsInChildren<UITogglesInspectorWidgetElement>().Single(), "Tab");
+            Assert.Equal(ProductionStatusType.Paused, lumberjack.Construction.ProductionStatus);
+            Assert.True(EngineLoop.StepUntil(() => !item.gameObject.activeSelf, 300));
+            Assert.Equal(0f, text.alpha);
+            Assert.False(EngineLoop.StepUntil(() => Shown() != null, 600));
+            Assert.Equal("", GameBoot.Errors);
+        }
+    }
+}

@@ -1,4 +1,6 @@
+using System.IO;
 using Game.Tests.Boot;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -57,6 +59,20 @@ namespace Game.Tests.World
             {
                 EngineLoop.FrameTime = 1f / 60f;
             }
+        }
+
+        [Fact]
+        public void Without_a_renovation_building_no_rain_comes_and_the_next_waits_the_shortest_cooldown()
+        {
+            WorldGame.Load(save => save.Weather.NextEventTimeLeft = 1f);
+            EngineLoop.Step(120);
+            Assert.Null(Object.FindObjectOfType<WeatherManager>().GetComponentInChildren<RainWeatherObject>(true));
+
+            // Every location is open: 300 seconds.
+            WorldGame.Input.OnQuickSave();
+            var next = (float)JObject.Parse(File.ReadAllText(SaveManager.GetSavePath(0)))["Weather"]["NextEventTimeLeft"];
+            Assert.InRange(next, 298f, 300f);
+            Assert.Equal("", GameBoot.Errors);
         }
     }
 }

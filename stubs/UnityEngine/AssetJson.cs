@@ -15,6 +15,9 @@ namespace UnityEngine
 	{
 		static readonly FieldResolver Resolver = new FieldResolver();
 
+		// Each loaded file's objects by "$id", so another file can refer to an object inside it.
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Object, Dictionary<string, Object>> FileIds = new System.Runtime.CompilerServices.ConditionalWeakTable<Object, Dictionary<string, Object>>();
+
 		// Reads the file into a new asset (registered before its content is read, so references back to it resolve);
 		// the ScriptableObjects it made get Awake then OnEnable once the whole file is read.
 		internal static Object Load(string file, Type type, string defaultName, Action<Object> register)
@@ -34,6 +37,7 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(asset.name))
 				asset.name = defaultName;
 			register(asset);
+			FileIds.AddOrUpdate(asset, references._ids);
 			references.Populate(json, asset, serializer);
 			foreach (var so in references.Created)
 				Serializer.FillDefaults(so);
@@ -42,10 +46,11 @@ namespace UnityEngine
 			return asset;
 		}
 
-		// Object references: inline objects (with "$id", "$type", "name"), "$ref" to an "$id" and "$asset" for another file.
+		// Object references: inline objects (with "$id", "$type", "name"), "$ref" to an "$id" and "$asset" for another file
+		// ("$asset" with "$ref": the object of that "$id" inside the other file, which is loaded by then).
 		sealed class ReferenceConverter : JsonConverter
 		{
-			readonly Dictionary<string, Object> _ids = new Dictionary<string, Object>();
+			internal readonly Dictionary<string, Object> _ids = new Dictionary<string, Object>();
 			internal readonly List<ScriptableObject> Created = new List<ScriptableObject>();
 
 			public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
@@ -57,10 +62,16 @@ namespace UnityEngine
 				if (reader.TokenType == JsonToken.Null)
 					return null;
 				var json = JObject.Load(reader);
-				if (json["$ref"] is JToken id)
-					return _ids.TryGetValue((string)id, out var target) ? target : throw new JsonSerializationException("Unknown $ref " + id);
+				var ids = _ids;
 				if (json["$asset"] is JToken path)
-					return Resources.Load((string)path, objectType);
+				{
+					var asset = Resources.Load((string)path, json["$ref"] == null ? objectType : typeof(Object));
+					if (json["$ref"] == null || asset == null || !FileIds.TryGetValue(asset, out ids))
+						return asset;
+				}
+
+				if (json["$ref"] is JToken id)
+					return ids.TryGetValue((string)id, out var target) ? target : throw new JsonSerializationException("Unknown $ref " + id);
 				var obj = Create(json, objectType);
 				Populate(json, obj, serializer);
 				return obj;

@@ -55,7 +55,6 @@ public class GameManager : MBSingletonDD<GameManager>
 		ServiceLocator.Current.Register(_sdkManager.Init());
 		ServiceLocator.Current.Register(_localizationManager.Init());
 		ServiceLocator.Current.Register(_cameraManager);
-		ServiceLocator.Current.Register(_audioManager.Init());
 		ServiceLocator.Current.Register(_uiManager);
 		ServiceLocator.Current.Register(_inputManager.Init(_cameraManager, _uiManager));
 		
@@ -66,6 +65,7 @@ public class GameManager : MBSingletonDD<GameManager>
 		ServiceLocator.Current.Register(_crashHandlerManager);
 		
 		ServiceLocator.Current.Register(_settingsManager.Init(_audioManager, _analyticsManager, _uiManager));
+		ServiceLocator.Current.Register(_audioManager.Init());
 		
 		_achievementsManager = new AchievementsManager()
 			.Init(_dataStorage, _sdkManager);

@@ -325,9 +325,8 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
 
         if (config == _waterLinkResearchConfig)
         {
-            // This swap passes the research config ID, while PreActivate passes the water resource
-            // zone config ID; the new behaviour gets no computer points or save applied here.
-            _behaviour = new WaterLinkBehaviour(this, _computer, _waterLinkResearchConfig.ID);
+            // The new behaviour gets no computer points or save applied here.
+            _behaviour = new WaterLinkBehaviour(this, _computer, _waterResourceZoneConfig.ID);
         }
     }
     

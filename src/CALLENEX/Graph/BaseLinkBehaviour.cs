@@ -109,12 +109,11 @@ namespace CALLENEX.Graph
         }
 
         /// <summary>
-        /// Sets IsPaidOff even if it was already true, so callers check IsPaidOff first to avoid
-        /// charging twice.
+        /// Charges only a link that is not paid yet, so a link is never charged twice.
         /// </summary>
         public void SpendCost()
         {
-            if (_buildCost == null)
+            if (_buildCost == null || IsPaidOff)
             {
                 return;
             }
@@ -129,7 +128,7 @@ namespace CALLENEX.Graph
         /// </summary>
         public void ReturnCost()
         {
-            if (_buildCost == null)
+            if (_buildCost == null || IsPaidOff)
             {
                 return;
             }

@@ -128,7 +128,7 @@ namespace CALLENEX.Graph
             // Links lie in the z = 0 plane, so depth from the input is dropped.
             pos.z = 0;
 
-            var pointIndex = pinType == PinType.In ? 0 : _computer.pointCount - 1;
+            var pointIndex = pinType == PinType.Out ? 0 : _computer.pointCount - 1;
 
             var point = _computer.GetPoint(pointIndex);
             point.SetPosition(pos);
@@ -175,7 +175,7 @@ namespace CALLENEX.Graph
         {
             var points = _computer.GetPoints();
 
-            // Point 0 is the In end and point 9 the Out end; dir flips the turns when the Out end
+            // Point 0 is the Out end and point 9 the In end; dir flips the turns when the In end
             // lies lower.
             var fullDistY = points[9].position.y - points[0].position.y;
             var fullDistX = points[9].position.x - points[0].position.x;

@@ -18,7 +18,7 @@ namespace CALLENEX.Graph
         {
             pos.z = 0;
 
-            var pointIndex = pinType == PinType.In ? 0 : _computer.pointCount - 1;
+            var pointIndex = pinType == PinType.Out ? 0 : _computer.pointCount - 1;
 
             var point = _computer.GetPoint(pointIndex);
             point.SetPosition(pos);

@@ -1,0 +1,72 @@
+using System.Linq;
+using CALLENEX.Data;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+
+namespace Game.Tests.Links
+{
+    /// <summary>
+    /// The player's pointer on the graph: the mouse set in world terms and the pointer handlers of
+    /// pins, links and nodes called as the event system calls them.
+    /// </summary>
+    internal static class LinkPlay
+    {
+        private static PointerEventData Left => new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+
+        public static int Stock(string stuff) =>
+            DataManager.GraphData.GlobalStuffStorage[DataManager.GraphData.CurrentLocation.ID][DataManager.GetConfig<StuffType>("stuff." + stuff)];
+
+        public static Vector3 End(this BaseLink link, PinType type)
+        {
+            var spline = link.GetComponent<Dreamteck.Splines.SplineComputer>();
+            return spline.GetPoint(type == PinType.Out ? 0 : spline.pointCount - 1).position;
+        }
+
+        public static BaseNode Node(string id) => DataManager.GraphData.GraphNodes.First(i => i.ID.StartsWith(id));
+
+        public static BasePin Pin(this BaseNode node, PinType type) => node.PinsList.First(i => i.Config.PinType == type);
+
+        public static void MouseAt(Vector3 world) =>
+            Mouse.current.position.SetValue(Amulet.ServiceLocator.Current.Get<CameraManager>().MainCamera.WorldToScreenPoint(world));
+
+        /// <summary>
+        /// Presses on from, moves onto to (or to a point off any pin when to is null) and releases.
+        /// </summary>
+        public static void Drag(BasePin from, BasePin to, Vector3 offPin = default)
+        {
+            MouseAt(from.transform.position);
+            from.OnPointerEnter(Left);
+            from.OnPointerDown(Left);
+            from.OnPointerExit(Left);
+            MouseAt(to == null ? offPin : to.transform.position);
+            to?.OnPointerEnter(Left);
+            from.OnDrag(Left);
+            from.OnPointerUp(Left);
+            to?.OnPointerExit(Left);
+        }
+
+        /// <summary>
+        /// Takes the link by its end at the pin end, drags it onto to (or off any pin) and releases.
+        /// </summary>
+        public static void DragEnd(BaseLink link, BasePin end, BasePin to, Vector3 offPin = default)
+        {
+            MouseAt(end.transform.position);
+            link.OnPointerDown(Left);
+            MouseAt(to == null ? offPin : to.transform.position);
+            to?.OnPointerEnter(Left);
+            link.OnDrag(Left);
+            link.OnPointerUp(Left);
+            to?.OnPointerExit(Left);
+        }
+
+        public static void DragNode(BaseNode node, Vector3 by)
+        {
+            MouseAt(node.transform.position);
+            node.OnPointerDown(Left);
+            MouseAt(node.transform.position + by);
+            node.OnDrag(Left);
+            node.OnPointerUp(Left);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CALLENEX.Graph;
+using CALLENEX.UI;
+using Game.Tests.Boot;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Game.Tests.Links
+{
+    /// <summary>
+    /// A level save as the game writes it, with the nodes, links and stock a test needs, loaded as
+    /// the player loads a slot.
+    /// </summary>
+    internal static class LinkSave
+    {
+        public const string MASTER = "location.master";
+
+        /// <summary>
+        /// A 1.4.0 save on the classic map; the main quests before activeQuest are done.
+        /// </summary>
+        public static LevelSaveSchema New(string activeQuest = "quest.main.05")
+        {
+            var save = new LevelSaveSchema();
+            save.System.Version = "1.4.0";
+            save.Missions.LastActiveMission = MASTER;
+            var quest = new QuestsSaveSchema.ActiveQuestSchema { ID = activeQuest, ArcID = "questarc.main" };
+            quest.Objectives.AddRange(Enumerable.Range(0, 2).Select(i => new QuestsSaveSchema.ActiveQuestSchema.ActiveQuestObjectiveSchema { ID = i }));
+            save.Quests.ActiveQuests.Add(quest);
+            save.Weather.NextEventTimeLeft = 600;
+            save.GlobalStuffStorage[MASTER] = new Dictionary<string, int> { ["stuff.wood"] = 10, ["stuff.oakplank"] = 20, ["stuff.stone"] = 20, ["stuff.train"] = 2 };
+            return save;
+        }
+
+        public static NodeSaveSchema.ConstructionSchema Node(this LevelSaveSchema save, string id, string config, float x, float y)
+        {
+            var node = new NodeSaveSchema { ID = id, ConfigID = "construction." + config, Position = new Vector2SaveSchema(x, y) };
+            node.Construction.MaintenanceTimeLeft = 180;
+            save.Nodes.Add(node);
+            return node.Construction;
+        }
+
+        public static LinkSaveSchema Link(this LevelSaveSchema save, string outNode, string inNode, string stuff, LinkBehaviourType type = LinkBehaviourType.Common)
+        {
+            var link = new LinkSaveSchema { ID = $"Link_{outNode}_{inNode}", OutNodeID = outNode, InNodeID = inNode, StuffTypeID = "stuff." + stuff, BehaviourType = type };
+            save.Links.Add(link);
+            return link;
+        }
+
+        /// <summary>
+        /// Boots with the save in slot 0 and loads it from the slot menu.
+        /// </summary>
+        public static void Load(LevelSaveSchema save)
+        {
+            var dataPath = Directory.CreateTempSubdirectory("game-tests-").FullName;
+            File.WriteAllText(Path.Combine(dataPath, "save_0.sav"), JsonConvert.SerializeObject(save));
+            GameBoot.Start(dataPath);
+            GameBoot.ToMainMenu();
+            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(GameBoot.UI, "SelectSlot"));
+            GameBoot.Click(GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>(true)[0], "Load");
+            if (!EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && GameBoot.UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES))
+            {
+                throw new System.TimeoutException("The save did not load. Errors:\n" + GameBoot.Errors);
+            }
+        }
+    }
+}

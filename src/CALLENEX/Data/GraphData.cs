@@ -458,9 +458,9 @@ namespace CALLENEX.Data
 
         public int CountEmptySpace(LocationData location, StuffType stuffType)
         { 
-            // The reservation count is added to the free space rather than subtracted. Example:
-            // limit 75, stock 70, reserved 2 gives 7.
-            return GlobalStuffStorageLimit[location.ID] - GlobalStuffStorage[location.ID][stuffType] + GlobalStuffStorageReserved[location.ID][stuffType];
+            // Goods reserved on their way in take up room. Example: limit 75, stock 70, reserved 2
+            // gives 3.
+            return GlobalStuffStorageLimit[location.ID] - GlobalStuffStorage[location.ID][stuffType] - GlobalStuffStorageReserved[location.ID][stuffType];
         }
 
 

@@ -1,6 +1,8 @@
 using System.Linq;
 using CALLENEX.Data;
+using CALLENEX.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 
@@ -58,6 +60,33 @@ namespace Game.Tests.Links
             link.OnDrag(Left);
             link.OnPointerUp(Left);
             to?.OnPointerExit(Left);
+        }
+
+        /// <summary>
+        /// A press and release on the node without moving it: the inspector opens.
+        /// </summary>
+        public static void ClickNode(BaseNode node) =>
+            Boot.GameBoot.Open(WindowType.Inspector, () =>
+            {
+                MouseAt(node.Center);
+                node.OnPointerDown(Left);
+                node.OnPointerUp(Left);
+            });
+
+        /// <summary>
+        /// Clicks the tab of the given option (a term's ID) under root.
+        /// </summary>
+        public static void ClickTab(Component root, string option) =>
+            root.GetComponentsInChildren<UISliderTabsElement>().First(i => i.BaseData.ID == option).GetComponent<Button>().onClick.Invoke();
+
+        /// <summary>
+        /// Whether the node shows the production status icon of that name: a shown icon stands higher
+        /// than the hidden ones.
+        /// </summary>
+        public static bool IsStatusShown(BaseNode node, string icon)
+        {
+            var icons = node.GetComponentsInChildren<SpriteRenderer>(true).Where(i => i.transform.parent.name == "ProductionStatus" && i.name != "Mask").ToList();
+            return icons.First(i => i.name == icon).transform.localPosition.y - icons.Min(i => i.transform.localPosition.y) > 1f;
         }
 
         public static void DragNode(BaseNode node, Vector3 by)

@@ -4,7 +4,6 @@ using CALLENEX.Graph;
 using Game.Tests.Boot;
 using CALLENEX.UI;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.Links.LinkPlay;
 
@@ -89,7 +88,7 @@ namespace Game.Tests.Links
             LinkSave.Load(save);
             Assert.Equal(2, Stock("train"));
 
-            ClickLinkTab("term.link.train");
+            ClickTab(GameBoot.UI.GetPanelByType(PanelType.QuickBuildPanel), "term.link.train");
             Drag(Node("A").Pin(PinType.Out), Node("S").Pin(PinType.In));
             var train = Node("A").Pin(PinType.Out).Links.Single();
             Assert.Equal(LinkBehaviourType.Train, train.BehaviourType);
@@ -111,7 +110,7 @@ namespace Game.Tests.Links
             EngineLoop.Step();
             Assert.Equal(1, Stock("train"));
 
-            ClickLinkTab("term.link.common");
+            ClickTab(GameBoot.UI.GetPanelByType(PanelType.QuickBuildPanel), "term.link.common");
             Drag(Node("A").Pin(PinType.Out), Node("S").Pin(PinType.In));
             Assert.Equal(LinkBehaviourType.Common, Node("S").Pin(PinType.In).Links.Single().BehaviourType);
             Assert.Equal(1, Stock("train"));
@@ -150,9 +149,5 @@ namespace Game.Tests.Links
             Assert.Equal(16, Stock("oakplank"));
             Assert.Equal("", GameBoot.Errors);
         }
-
-        private static void ClickLinkTab(string option) =>
-            GameBoot.UI.GetPanelByType(PanelType.QuickBuildPanel).GetComponentsInChildren<UISliderTabsElement>()
-                .First(i => i.BaseData.ID == option).GetComponent<Button>().onClick.Invoke();
     }
 }

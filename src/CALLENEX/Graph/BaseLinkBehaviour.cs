@@ -128,7 +128,7 @@ namespace CALLENEX.Graph
         /// </summary>
         public void ReturnCost()
         {
-            if (_buildCost == null || IsPaidOff)
+            if (_buildCost == null)
             {
                 return;
             }

@@ -199,9 +199,8 @@ namespace CALLENEX.Data
 
                 foreach (StuffType stuff in _dataStorage.Stuffs)
                 {
-                    // With ||, this test passes for every entry, so null and Any are also added as
-                    // keys.
-                    if (stuff != null || stuff != DataManager.StuffTypes.Any)
+                    // Empty entries and the wildcard Any get no store.
+                    if (stuff != null && stuff != DataManager.StuffTypes.Any)
                     {
                         GlobalStuffStorage[location.ID].Add(stuff, 0);
                         GlobalStuffStorageReserved[location.ID].Add(stuff, 0);

@@ -25,7 +25,10 @@ namespace Game.Tests.Links
             return spline.GetPoint(type == PinType.Out ? 0 : spline.pointCount - 1).position;
         }
 
-        public static BaseNode Node(string id) => DataManager.GraphData.GraphNodes.First(i => i.ID.StartsWith(id));
+        /// <summary>
+        /// The node of that ID, or the first whose ID is that name and a suffix (the level's own nodes).
+        /// </summary>
+        public static BaseNode Node(string id) => DataManager.GraphData.GraphNodes.First(i => i.ID == id || i.ID.StartsWith(id + "_"));
 
         public static BasePin Pin(this BaseNode node, PinType type) => node.PinsList.First(i => i.Config.PinType == type);
 

@@ -6,6 +6,7 @@ using CALLENEX.UI;
 using Game.Tests.Boot;
 using Newtonsoft.Json;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests.Links
 {
@@ -62,6 +63,23 @@ namespace Game.Tests.Links
             if (!EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && GameBoot.UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES))
             {
                 throw new System.TimeoutException("The save did not load. Errors:\n" + GameBoot.Errors);
+            }
+        }
+
+        /// <summary>
+        /// Saves and loads the slot again from the pause menu.
+        /// </summary>
+        public static void SaveAndReload()
+        {
+            var input = Object.FindObjectOfType<CALLENEX.Input.InputManager>();
+            GameBoot.Open(WindowType.PauseMenu, input.OnEscDown);
+            GameBoot.Click(GameBoot.UI, "QuickSave");
+            var graph = Object.FindObjectOfType<GraphManager>();
+            GameBoot.Open(WindowType.PauseMenu, input.OnEscDown);
+            GameBoot.Click(GameBoot.UI, "QuickLoad");
+            if (!EngineLoop.StepUntil(() => graph == null && Object.FindObjectOfType<GraphManager>() != null && !GraphManager.IsGlobalChangesLock, GameBoot.MAX_FRAMES))
+            {
+                throw new System.TimeoutException("The save did not load again. Errors:\n" + GameBoot.Errors);
             }
         }
     }

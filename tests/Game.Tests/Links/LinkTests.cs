@@ -17,7 +17,7 @@ namespace Game.Tests.Links
             GameBoot.Start();
             GameBoot.ToMainMenu();
             GameBoot.NewGame();
-            BaseNode storage = Node("Storage_"), sawmill = Node("Sawmill_"), lumberjack = Node("Lumberjack_");
+            BaseNode storage = Node("Storage"), sawmill = Node("Sawmill"), lumberjack = Node("Lumberjack");
             var planks = sawmill.Pin(PinType.Out).Links.Single();
 
             // The level's link follows the storage, dragged beside the sawmill, at its own end.

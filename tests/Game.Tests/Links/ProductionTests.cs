@@ -66,6 +66,9 @@ namespace Game.Tests.Links
 
             save.Node("S", "storage", 50, 140);
             LinkSave.Load(save);
+            // A store for each stuff, the wildcard Any aside.
+            Assert.Equal(DataManager.DataStorage.Stuffs.Where(i => i != DataManager.StuffTypes.Any),
+                DataManager.GraphData.GlobalStuffStorage[LinkSave.MASTER].Select(i => i.Key));
             var sawmills = new[] { Node("M1").Construction, Node("M2").Construction };
             int Planks() => Stock("oakplank") + sawmills.Sum(i => i.OutcomeStorage.Single().Value);
 

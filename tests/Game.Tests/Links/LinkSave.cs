@@ -19,14 +19,15 @@ namespace Game.Tests.Links
         public const string MASTER = "location.master";
 
         /// <summary>
-        /// A 1.4.0 save on the classic map; the main quests before activeQuest are done.
+        /// A 1.4.0 save on the classic map, the main quests done up to the one asking for train and
+        /// water links (so the link tabs are shown).
         /// </summary>
-        public static LevelSaveSchema New(string activeQuest = "quest.main.05")
+        public static LevelSaveSchema New()
         {
             var save = new LevelSaveSchema();
             save.System.Version = "1.4.0";
             save.Missions.LastActiveMission = MASTER;
-            var quest = new QuestsSaveSchema.ActiveQuestSchema { ID = activeQuest, ArcID = "questarc.main" };
+            var quest = new QuestsSaveSchema.ActiveQuestSchema { ID = "quest.main.05", ArcID = "questarc.main" };
             quest.Objectives.AddRange(Enumerable.Range(0, 2).Select(i => new QuestsSaveSchema.ActiveQuestSchema.ActiveQuestObjectiveSchema { ID = i }));
             save.Quests.ActiveQuests.Add(quest);
             save.Weather.NextEventTimeLeft = 600;
@@ -42,12 +43,11 @@ namespace Game.Tests.Links
             return node.Construction;
         }
 
-        public static LinkSaveSchema Link(this LevelSaveSchema save, string outNode, string inNode, string stuff, LinkBehaviourType type = LinkBehaviourType.Common)
-        {
-            var link = new LinkSaveSchema { ID = $"Link_{outNode}_{inNode}", OutNodeID = outNode, InNodeID = inNode, StuffTypeID = "stuff." + stuff, BehaviourType = type };
-            save.Links.Add(link);
-            return link;
-        }
+        public static void Link(this LevelSaveSchema save, string outNode, string inNode, string stuff) =>
+            save.Links.Add(new LinkSaveSchema
+            {
+                ID = $"Link_{outNode}_{inNode}", OutNodeID = outNode, InNodeID = inNode, StuffTypeID = "stuff." + stuff, BehaviourType = LinkBehaviourType.Common
+            });
 
         /// <summary>
         /// Boots with the save in slot 0 and loads it from the slot menu.

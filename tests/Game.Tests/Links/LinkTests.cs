@@ -1,8 +1,8 @@
 using System.Linq;
 using CALLENEX.Data;
 using CALLENEX.Graph;
-using Game.Tests.Boot;
 using CALLENEX.UI;
+using Game.Tests.Boot;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Links.LinkPlay;
@@ -63,10 +63,11 @@ namespace Game.Tests.Links
             LinkSave.Load(save);
             var links = DataManager.GraphData.GraphLocationLinks[DataManager.GraphData.CurrentLocation];
 
+            // Planks into a wood pin, storage to storage, the same pins again, and a link through the
+            // storage between A and T: all refused.
             Drag(Node("A").Pin(PinType.Out), Node("B").Pin(PinType.In));
             Drag(Node("S").Pin(PinType.Out), Node("T").Pin(PinType.In));
             Drag(Node("A").Pin(PinType.Out), Node("S").Pin(PinType.In));
-            // Through the storage between them.
             Drag(Node("A").Pin(PinType.Out), Node("T").Pin(PinType.In));
             EngineLoop.Step();
             Assert.Single(links);

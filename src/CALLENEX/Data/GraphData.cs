@@ -199,9 +199,8 @@ namespace CALLENEX.Data
 
                 foreach (StuffType stuff in _dataStorage.Stuffs)
                 {
-                    // With ||, this test passes for every entry, so null and Any are also added as
-                    // keys.
-                    if (stuff != null || stuff != DataManager.StuffTypes.Any)
+                    // Empty entries and the wildcard Any get no store.
+                    if (stuff != null && stuff != DataManager.StuffTypes.Any)
                     {
                         GlobalStuffStorage[location.ID].Add(stuff, 0);
                         GlobalStuffStorageReserved[location.ID].Add(stuff, 0);
@@ -458,9 +457,9 @@ namespace CALLENEX.Data
 
         public int CountEmptySpace(LocationData location, StuffType stuffType)
         { 
-            // The reservation count is added to the free space rather than subtracted. Example:
-            // limit 75, stock 70, reserved 2 gives 7.
-            return GlobalStuffStorageLimit[location.ID] - GlobalStuffStorage[location.ID][stuffType] + GlobalStuffStorageReserved[location.ID][stuffType];
+            // Goods reserved on their way in take up room. Example: limit 75, stock 70, reserved 2
+            // gives 3.
+            return GlobalStuffStorageLimit[location.ID] - GlobalStuffStorage[location.ID][stuffType] - GlobalStuffStorageReserved[location.ID][stuffType];
         }
 
 

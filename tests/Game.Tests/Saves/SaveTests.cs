@@ -180,7 +180,8 @@ namespace Game.Tests.Saves
             GameBoot.Open(WindowType.PauseMenu, Input.OnEscDown);
             GameBoot.Click(PauseMenu, "QuickSave");
             var quickSaved = Project(Saved(3));
-            EngineLoop.Step(300);
+            // Eight seconds: the lumberjack (four a piece) extracts at least once more.
+            EngineLoop.Step(480);
             Assert.NotEqual(quickSaved, Graph(3));
             Load(Input.OnQuickLoad);
             Assert.Equal(quickSaved, Graph(3));

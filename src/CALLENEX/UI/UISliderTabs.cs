@@ -119,6 +119,7 @@ namespace CALLENEX.UI
             // Find returns null for a tab not in the list, and reading gameObject on it then
             // throws.
             SetSelectorTo(_elements.Find((UISliderTabsElement i) => i.BaseData == elem).gameObject, isInstant);
+            _selectedElement = elem;
         }
 
         private void SetSelectorTo(GameObject go, bool isInstant = false)

@@ -35,6 +35,7 @@ namespace UnityEngine
 				asset.name = defaultName;
 			register(asset);
 			references.Populate(json, asset, serializer);
+			references.CheckForward();
 			foreach (var so in references.Created)
 				Serializer.FillDefaults(so);
 			foreach (var so in references.Created)
@@ -46,6 +47,7 @@ namespace UnityEngine
 		sealed class ReferenceConverter : JsonConverter
 		{
 			readonly Dictionary<string, Object> _ids = new Dictionary<string, Object>();
+			readonly HashSet<string> _forward = new HashSet<string>();
 			internal readonly List<ScriptableObject> Created = new List<ScriptableObject>();
 
 			public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
@@ -58,7 +60,7 @@ namespace UnityEngine
 					return null;
 				var json = JObject.Load(reader);
 				if (json["$ref"] is JToken id)
-					return _ids.TryGetValue((string)id, out var target) ? target : throw new JsonSerializationException("Unknown $ref " + id);
+					return _ids.TryGetValue((string)id, out var target) ? target : _ids[(string)id] = Forward((string)id, objectType);
 				if (json["$asset"] is JToken path)
 					return Resources.Load((string)path, objectType);
 				var obj = Create(json, objectType);
@@ -70,7 +72,8 @@ namespace UnityEngine
 			{
 				if (json["$type"] is JToken typeName)
 					type = Type.GetType((string)typeName, true);
-				var obj = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.New(type) : (Object)Serializer.NewInstance(type);
+				var obj = json["$id"] is JToken early && _forward.Remove((string)early) ? _ids[(string)early]
+					: typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.New(type) : (Object)Serializer.NewInstance(type);
 				if (obj is ScriptableObject so)
 					Created.Add(so);
 				if (json["$id"] is JToken id)
@@ -78,6 +81,19 @@ namespace UnityEngine
 				if (json["name"] is JToken name)
 					obj.name = (string)name;
 				return obj;
+			}
+
+			// A "$ref" met before its "$id" gets the object that the "$id" fills later in the file.
+			Object Forward(string id, Type type)
+			{
+				_forward.Add(id);
+				return typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.New(type) : (Object)Serializer.NewInstance(type);
+			}
+
+			internal void CheckForward()
+			{
+				if (_forward.Count > 0)
+					throw new JsonSerializationException("Unknown $ref " + _forward.First());
 			}
 
 			internal void Populate(JObject json, Object obj, JsonSerializer serializer)

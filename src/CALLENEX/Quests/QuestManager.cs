@@ -249,7 +249,7 @@ namespace CALLENEX.Quests
                 _needToSave = true;
             }
 
-            List<QuestEvent> currentQE = _collectedQuestEvents.FindAll(i => CompareQuestEvents(i, questObjective.TargetEvent));
+            List<QuestEvent> currentQE = _collectedQuestEvents.FindAll(i => CompareQuestEvents(questObjective.TargetEvent, i));
             if (currentQE.Count == 0) {
                 return;
             }

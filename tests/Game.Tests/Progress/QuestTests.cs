@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using CALLENEX.Graph;
 using CALLENEX.Quests;
 using CALLENEX.UI;
 using Game.Tests.Boot;
@@ -76,6 +77,51 @@ namespace Game.Tests.Progress
             EngineLoop.Step(30);
             Assert.Equal(new[] { "quest.main.07" }, Panel(PanelType.QuestPanel).GetComponentsInChildren<UIQuestPanelQuest>().Select(i => i.name));
             Assert.Equal(6, GameAnalytics.ProgressionEvents.Count(i => i.Status == GAProgressionStatus.Complete && i.Progression.StartsWith("quest.main")));
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void The_quest_panel_finds_objectives_and_keeps_its_short_view_and_the_autosaved_quest_across_a_restart()
+        {
+            NewGame();
+            OpenBuildMenu();
+            var marker = Object.FindObjectOfType<NodeObjective>();
+            GameBoot.Click(Tracker("quest.main.02"), "Find");
+            EngineLoop.Step(60);
+            Assert.Equal(marker.GetCenter(), (Vector2)Cameras.VirtualCameraPosition);
+
+            GameBoot.Click(Tracker("quest.main.02"), "Minimize");
+            EngineLoop.Step(30);
+            Assert.True(Button(Tracker("quest.main.02"), "Mini").gameObject.activeSelf);
+
+            GameBoot.Restart();
+            GameBoot.ToMainMenu();
+            GameBoot.Click(GameBoot.Window<UIMainMenu>(WindowType.MainMenu), "Resume");
+            Assert.True(EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && Panel(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES));
+            EngineLoop.Step(30);
+            var tracker = Tracker("quest.main.02");
+            Assert.True(Button(tracker, "Mini").gameObject.activeSelf);
+            Assert.False(Button(tracker, "Minimize").gameObject.activeInHierarchy);
+            GameBoot.Click(tracker, "Mini");
+            Assert.Equal("0/1 0/2", Counts("quest.main.02"));
+            Assert.False(Button(tracker, "Mini").gameObject.activeSelf);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void Hard_mode_counts_key_events_only()
+        {
+            NewGame(isHardMode: true);
+            Assert.True(Quests.IsKeyEventsOnlyQuestMode);
+            Assert.Equal("0/1", Counts("quest.main.01"));
+
+            // The build menu ends the first key quest, and the quests up to the next key one end with it.
+            OpenBuildMenu();
+            Assert.True(Quest("quest.main.03").IsComplete);
+            Assert.Equal("0/1", Counts("quest.main.04"));
+            Send(QuestEventType.Research, null, Config<CALLENEX.Research.ResearchConfigSO>("research.forester"));
+            Assert.True(Quest("quest.side.01").IsComplete);
+            Assert.Equal("0/5", Counts("quest.main.07"));
             Assert.Equal("", GameBoot.Errors);
         }
     }

@@ -1,7 +1,6 @@
 using System.Linq;
 using CALLENEX.UI;
 using Game.Tests.Boot;
-using Tokyo.Fader;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -54,7 +53,7 @@ namespace Game.Tests.Progress
             Assert.Equal("location.mountains", Location.ID);
             Assert.Equal(new Vector3(1800f, 110f, -10f), Cameras.MainCamera.transform.position);
             Assert.True(forest.Tilemap.HasTile(MountainsForestTile));
-            Assert.Equal(0f, Object.FindObjectOfType<TokyoFader>().GetComponent<UnityEngine.UI.Image>().color.a);
+            Assert.False(GraphManager.IsGlobalChangesLock);
 
             // Panning far to the right stops at the mountains' east border.
             Input.OnCameraMoveKeyboard(new InputValue(Vector2.right));

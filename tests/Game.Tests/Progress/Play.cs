@@ -6,6 +6,7 @@ using CALLENEX.Input;
 using CALLENEX.Quests;
 using CALLENEX.UI;
 using Game.Tests.Boot;
+using Tokyo.Fader;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -50,14 +51,17 @@ namespace Game.Tests.Progress
             return path;
         }
 
+        public static Image Fader => Object.FindObjectOfType<TokyoFader>().GetComponent<Image>();
+
         /// <summary>
-        /// Runs a click that switches location with a fade, and steps until the fade has ended.
+        /// Runs a click that switches to another location with a fade, and steps until the fade has ended.
         /// </summary>
         public static void Switch(Action click)
         {
+            var from = Location;
             click();
-            Assert(GraphManager.IsGlobalChangesLock, "a switch");
-            Assert(EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock, GameBoot.MAX_FRAMES), "the fade");
+            Assert(EngineLoop.StepUntil(() => Location != from && Fader.color.a == 0f, GameBoot.MAX_FRAMES), "the switch");
+            EngineLoop.Step();
         }
 
         /// <summary>

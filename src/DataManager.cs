@@ -86,7 +86,7 @@ public static class DataManager
 
     /// <summary>
     /// Only completed quests unlock anything; a tier can list several quest-location pairs, and
-    /// each matching pair unlocks it for its own location.
+    /// each matching pair unlocks it for its location's root campaign location.
     /// </summary>
     public static void UnlockTierIfPossible(QuestDataSO quest)
     {
@@ -101,16 +101,17 @@ public static class DataManager
                 if (unlockedByQuestPair is not {Quest: var q} || q != quest)
                     continue;
 
-                if (!GraphData.UnlockedCampaignsTiers.ContainsKey(unlockedByQuestPair.Location))
+                var location = unlockedByQuestPair.Location.GetRootCampaignLocation();
+                if (!GraphData.UnlockedCampaignsTiers.ContainsKey(location))
                 {
-                    GraphData.UnlockedCampaignsTiers.Add(unlockedByQuestPair.Location, new List<TierData>());
+                    GraphData.UnlockedCampaignsTiers.Add(location, new List<TierData>());
                 }
 
                 // The Contains check keeps a tier from being listed twice when the same quest
                 // completes again.
-                if (!GraphData.UnlockedCampaignsTiers[unlockedByQuestPair.Location].Contains(tier))
+                if (!GraphData.UnlockedCampaignsTiers[location].Contains(tier))
                 {
-                    GraphData.UnlockedCampaignsTiers[unlockedByQuestPair.Location].Add(tier);
+                    GraphData.UnlockedCampaignsTiers[location].Add(tier);
                 }
             }
         }

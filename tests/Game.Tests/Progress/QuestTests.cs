@@ -37,6 +37,10 @@ namespace Game.Tests.Progress
             Assert.Equal("0/1", Counts("quest.main.01"));
             Assert.False(Button(Panel(PanelType.FunctionButtonsPanel), "Research").interactable);
 
+            // A sawmill built now is kept for the quest that asks for it.
+            Send(QuestEventType.Build, master, sawmill);
+            Assert.Equal("0/1", Counts("quest.main.01"));
+
             // Opening the build menu ends the first quest: it unlocks research, reports, autosaves.
             OpenBuildMenu();
             Assert.True(Quest("quest.main.01").IsComplete);
@@ -44,10 +48,9 @@ namespace Game.Tests.Progress
             Assert.Contains("achievements.quest_first", SteamUserStats.UnlockedAchievements);
             Assert.Equal(new[] { (GAProgressionStatus.Complete, "quest.main.01"), (GAProgressionStatus.Start, "quest.main.02") }, GameAnalytics.ProgressionEvents);
             Assert.True(File.Exists(Path.Combine(path, "save_0.sav")));
-            Assert.Equal("0/1 0/2", Counts("quest.main.02"));
+            Assert.Equal("1/1 0/2", Counts("quest.main.02"));
 
-            // A built sawmill and planks collected by a storage and by a construction.
-            Send(QuestEventType.Build, master, sawmill);
+            // Planks collected by a storage and by a construction.
             Send(QuestEventType.Collect, master, plank);
             Assert.Equal("1/1 1/2", Counts("quest.main.02"));
             Assert.False(Button(Panel(PanelType.QuickBuildPanel), "construction.pillar").gameObject.activeSelf);
@@ -65,7 +68,10 @@ namespace Game.Tests.Progress
             Send(QuestEventType.ConnectTrainLink, master);
             Send(QuestEventType.ConnectWaterLink, master);
 
-            // The mission quest's tracker jumps to the mountains, which counts as the move there.
+            // The mission quest's tracker jumps to the mountains, which counts as the move there
+            // where a move to another mission zone does not.
+            Send(QuestEventType.UI, Config<LocationData>("location.mountains.mission.01"), DataManager.QuestUIEventTypes.MoveToMissionClick);
+            Assert.Equal("0/1 0/1", Counts("quest.main.06"));
             Switch(() => GameBoot.Click(Tracker("quest.main.06"), "Location"));
             Assert.Equal(mountains, Location);
             Assert.Equal("1/1 0/1", Counts("quest.main.06"));
@@ -85,6 +91,7 @@ namespace Game.Tests.Progress
         {
             NewGame();
             OpenBuildMenu();
+            Send(QuestEventType.Build, Location, Config<ConstructionData>("construction.sawmill"));
             var marker = Object.FindObjectOfType<NodeObjective>();
             GameBoot.Click(Tracker("quest.main.02"), "Find");
             EngineLoop.Step(60);
@@ -103,7 +110,7 @@ namespace Game.Tests.Progress
             Assert.True(Button(tracker, "Mini").gameObject.activeSelf);
             Assert.False(Button(tracker, "Minimize").gameObject.activeInHierarchy);
             GameBoot.Click(tracker, "Mini");
-            Assert.Equal("0/1 0/2", Counts("quest.main.02"));
+            Assert.Equal("1/1 0/2", Counts("quest.main.02"));
             Assert.False(Button(tracker, "Mini").gameObject.activeSelf);
             Assert.Equal("", GameBoot.Errors);
         }

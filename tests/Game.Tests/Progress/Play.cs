@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ServiceLocator = Amulet.ServiceLocator;
 using CALLENEX.Input;
 using CALLENEX.Quests;
 using CALLENEX.UI;
@@ -10,6 +9,7 @@ using Tokyo.Fader;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using ServiceLocator = Amulet.ServiceLocator;
 
 namespace Game.Tests.Progress
 {
@@ -51,7 +51,7 @@ namespace Game.Tests.Progress
             return path;
         }
 
-        public static Image Fader => Object.FindObjectOfType<TokyoFader>().GetComponent<Image>();
+        private static Image Fader => Object.FindObjectOfType<TokyoFader>().GetComponent<Image>();
 
         /// <summary>
         /// Runs a click that switches to another location with a fade, and steps until the fade has ended.
@@ -81,8 +81,6 @@ namespace Game.Tests.Progress
             Quests.SendEvent(type, items.Length == 0 ? null : items.ToList(), location);
 
         public static QuestDataSO Quest(string id) => Config<QuestDataSO>(id);
-
-        public static int[] Amounts(string questID) => Quest(questID).Objectives.Select(i => i.Amount).ToArray();
 
         /// <summary>
         /// The texts shown under root, by object name.

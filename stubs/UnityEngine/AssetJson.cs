@@ -39,6 +39,7 @@ namespace UnityEngine
 			register(asset);
 			FileIds.AddOrUpdate(asset, references._ids);
 			references.Populate(json, asset, serializer);
+			references.CheckForward();
 			foreach (var so in references.Created)
 				Serializer.FillDefaults(so);
 			foreach (var so in references.Created)
@@ -51,6 +52,7 @@ namespace UnityEngine
 		sealed class ReferenceConverter : JsonConverter
 		{
 			internal readonly Dictionary<string, Object> _ids = new Dictionary<string, Object>();
+			readonly HashSet<string> _forward = new HashSet<string>();
 			internal readonly List<ScriptableObject> Created = new List<ScriptableObject>();
 
 			public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
@@ -71,7 +73,13 @@ namespace UnityEngine
 				}
 
 				if (json["$ref"] is JToken id)
-					return ids.TryGetValue((string)id, out var target) ? target : throw new JsonSerializationException("Unknown $ref " + id);
+				{
+					if (ids.TryGetValue((string)id, out var target))
+						return target;
+					if (ids != _ids)
+						throw new JsonSerializationException("Unknown $ref " + id);
+					return _ids[(string)id] = Forward((string)id, objectType);
+				}
 				var obj = Create(json, objectType);
 				Populate(json, obj, serializer);
 				return obj;
@@ -81,7 +89,8 @@ namespace UnityEngine
 			{
 				if (json["$type"] is JToken typeName)
 					type = Type.GetType((string)typeName, true);
-				var obj = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.New(type) : (Object)Serializer.NewInstance(type);
+				var obj = json["$id"] is JToken early && _forward.Remove((string)early) ? _ids[(string)early]
+					: typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.New(type) : (Object)Serializer.NewInstance(type);
 				if (obj is ScriptableObject so)
 					Created.Add(so);
 				if (json["$id"] is JToken id)
@@ -89,6 +98,19 @@ namespace UnityEngine
 				if (json["name"] is JToken name)
 					obj.name = (string)name;
 				return obj;
+			}
+
+			// A "$ref" met before its "$id" gets the object that the "$id" fills later in the file.
+			Object Forward(string id, Type type)
+			{
+				_forward.Add(id);
+				return typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.New(type) : (Object)Serializer.NewInstance(type);
+			}
+
+			internal void CheckForward()
+			{
+				if (_forward.Count > 0)
+					throw new JsonSerializationException("Unknown $ref " + _forward.First());
 			}
 
 			internal void Populate(JObject json, Object obj, JsonSerializer serializer)

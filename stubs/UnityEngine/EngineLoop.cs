@@ -115,6 +115,7 @@ namespace UnityEngine
 			SceneManager.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reset();
+			InputSystem.Keyboard.Reset();
 			Time.Reset();
 			Application.QuitRequested = false;
 			Application.isFocused = true;

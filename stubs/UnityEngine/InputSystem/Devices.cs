@@ -37,7 +37,7 @@ namespace UnityEngine.InputSystem
 
 	public class Mouse
 	{
-		public static Mouse current { get; } = new Mouse();
+		public static Mouse current { get; internal set; } = new Mouse();
 
 		public Vector2Control position { get; } = new Vector2Control();
 		public ButtonControl leftButton { get; } = new ButtonControl();
@@ -46,10 +46,17 @@ namespace UnityEngine.InputSystem
 
 	public class Keyboard
 	{
-		public static Keyboard current { get; } = new Keyboard();
+		public static Keyboard current { get; private set; } = new Keyboard();
 
 		public ButtonControl escapeKey { get; } = new ButtonControl();
 		public ButtonControl leftShiftKey { get; } = new ButtonControl();
 		public ButtonControl leftCtrlKey { get; } = new ButtonControl();
+
+		// Called by EngineLoop.Reset: a new run starts with the pointer at the origin and nothing pressed.
+		internal static void Reset()
+		{
+			current = new Keyboard();
+			Mouse.current = new Mouse();
+		}
 	}
 }

@@ -77,10 +77,14 @@ namespace Game.Tests.Links
             });
 
         /// <summary>
-        /// Clicks the tab of the given option (a term's ID) under root.
+        /// Clicks the tab of the given option (a term's ID) under root, a frame later, as a player can:
+        /// tabs place their selector on the frame after they show.
         /// </summary>
-        public static void ClickTab(Component root, string option) =>
+        public static void ClickTab(Component root, string option)
+        {
+            EngineLoop.Step();
             root.GetComponentsInChildren<UISliderTabsElement>().First(i => i.BaseData.ID == option).GetComponent<Button>().onClick.Invoke();
+        }
 
         /// <summary>
         /// Whether the node shows the production status icon of that name: a shown icon stands higher

@@ -63,7 +63,8 @@ namespace UnityEngine
 		}
 
 		// Start, then frames paced to real time until Application.Quit(). The player's pointer: each
-		// line on standard input names a button, clicked once an active, interactable one is on screen.
+		// line on standard input names a button, clicked once an active, interactable one has been on
+		// screen for half a second (as a player's hand follows what it sees, after windows open).
 		public static void Run(string firstScene)
 		{
 			var clicks = new ConcurrentQueue<string>();
@@ -87,13 +88,24 @@ namespace UnityEngine
 			}
 		}
 
+		const float ClickDelay = 0.5f;
+		static float _buttonSeenAt = -1f;
+
 		static void ClickTyped(ConcurrentQueue<string> clicks)
 		{
 			if (!clicks.TryPeek(out var name))
 				return;
 			var button = Object.FindObjectsOfType<UI.Button>().FirstOrDefault(b => b.name == name && b.interactable && IsInteractable(b.transform));
 			if (button == null)
+			{
+				_buttonSeenAt = -1f;
 				return;
+			}
+			if (_buttonSeenAt < 0f)
+				_buttonSeenAt = Time.unscaledTime;
+			if (Time.unscaledTime - _buttonSeenAt < ClickDelay)
+				return;
+			_buttonSeenAt = -1f;
 			clicks.TryDequeue(out _);
 			Debug.Log("[Player] Click: " + name);
 			button.onClick.Invoke();

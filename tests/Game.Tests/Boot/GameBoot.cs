@@ -98,16 +98,45 @@ namespace Game.Tests.Boot
         }
 
         /// <summary>
-        /// From the main menu: a new game on the classic map in the given empty slot, through the slot
-        /// menu, stepped until the intro has handed the graph to the player.
+        /// From the main menu: opens the slot menu and returns the entry of the given slot.
         /// </summary>
-        public static void NewGame(int slot = 0)
+        public static UISelectSaveSlot Slot(int slot)
         {
             Open(WindowType.SelectSaveMenu, () => Click(UI, "SelectSlot"));
-            Click(UI.GetComponentsInChildren<UISelectSaveSlot>(true)[slot], "NewGame");
+            return UI.GetComponentsInChildren<UISelectSaveSlot>(true)[slot];
+        }
+
+        /// <summary>
+        /// From the main menu: a new game on the classic map in the given empty slot, in hard mode when
+        /// asked (the slot's mode tab), stepped until the intro has handed the graph to the player.
+        /// </summary>
+        public static void NewGame(int slot = 0, bool isHardMode = false)
+        {
+            var entry = Slot(slot);
+            if (isHardMode)
+            {
+                entry.GetComponentsInChildren<UISliderTabs>().First(i => i.name == "GameModeTabs").GetElementByIndex(1).OnClick();
+            }
+
+            Click(entry, "NewGame");
+            WaitForPlay("The new game did not start.");
+        }
+
+        /// <summary>
+        /// From the main menu: loads the save in the given slot, stepped until the graph is handed to
+        /// the player.
+        /// </summary>
+        public static void LoadSlot(int slot = 0)
+        {
+            Click(Slot(slot), "Load");
+            WaitForPlay("The save did not load.");
+        }
+
+        private static void WaitForPlay(string failure)
+        {
             if (!EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, MAX_FRAMES))
             {
-                throw new TimeoutException("The new game did not start. Errors:\n" + Errors);
+                throw new TimeoutException(failure + " Errors:\n" + Errors);
             }
         }
 

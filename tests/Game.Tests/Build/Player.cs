@@ -38,11 +38,7 @@ namespace Game.Tests.Build
         {
             GameBoot.Start();
             GameBoot.ToMainMenu();
-            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(GameBoot.UI, "SelectSlot"));
-            var slot = GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>()[0];
-            Tab(Child(slot, "GameModeTabs").transform, "term.gamemode.hard").OnClick();
-            GameBoot.Click(slot, "NewGame");
-            EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && GameBoot.UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES);
+            GameBoot.NewGame(isHardMode: true);
         }
 
         public static UISliderTabsElement Tab(Component tabs, string id) =>

@@ -58,12 +58,7 @@ namespace Game.Tests.Links
             File.WriteAllText(Path.Combine(dataPath, "save_0.sav"), JsonConvert.SerializeObject(save));
             GameBoot.Start(dataPath);
             GameBoot.ToMainMenu();
-            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(GameBoot.UI, "SelectSlot"));
-            GameBoot.Click(GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>(true)[0], "Load");
-            if (!EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && GameBoot.UI.GetPanelByType(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES))
-            {
-                throw new System.TimeoutException("The save did not load. Errors:\n" + GameBoot.Errors);
-            }
+            GameBoot.LoadSlot();
         }
 
         /// <summary>

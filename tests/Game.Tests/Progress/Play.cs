@@ -37,17 +37,7 @@ namespace Game.Tests.Progress
             GameBoot.ToMainMenu();
             Steamworks.SteamUserStats.UnlockedAchievements.Clear();
             GameAnalyticsSDK.GameAnalytics.ProgressionEvents.Clear();
-            if (!isHardMode)
-            {
-                GameBoot.NewGame();
-                return path;
-            }
-
-            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(GameBoot.UI, "SelectSlot"));
-            var slot = GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>(true)[0];
-            slot.GetComponentsInChildren<UISliderTabs>().First(i => i.name == "GameModeTabs").GetElementByIndex(1).OnClick();
-            GameBoot.Click(slot, "NewGame");
-            Assert(EngineLoop.StepUntil(() => !GraphManager.IsGlobalChangesLock && Panel(PanelType.QuestPanel).gameObject.activeSelf, GameBoot.MAX_FRAMES), "hard game");
+            GameBoot.NewGame(isHardMode: isHardMode);
             return path;
         }
 

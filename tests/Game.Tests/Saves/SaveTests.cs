@@ -32,12 +32,6 @@ namespace Game.Tests.Saves
 
         private static JObject Saved(int slot) => JObject.Parse(File.ReadAllText(SaveManager.GetSavePath(slot)));
 
-        private static UISelectSaveSlot OpenSlot(int slot)
-        {
-            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(MainMenu, "SelectSlot"));
-            return GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>(true)[slot];
-        }
-
         /// <summary>
         /// Runs act and steps until the game it starts has loaded: the loading screen came and went
         /// and the graph was unlocked. Random maps are generated on a worker thread, so this waits in
@@ -120,7 +114,7 @@ namespace Game.Tests.Saves
             GameBoot.Start();
             GameBoot.ToMainMenu();
             var classic = Tiles();
-            var slot = OpenSlot(2);
+            var slot = GameBoot.Slot(2);
             slot.GetComponentsInChildren<UISliderTabs>(true).First(i => i.name == "MapGenerationTabs").GetElementByIndex(1).GetComponent<Button>().onClick.Invoke();
             Load(() => GameBoot.Click(slot, "NewGame"));
 
@@ -203,7 +197,7 @@ namespace Game.Tests.Saves
             GameBoot.Start();
             File.WriteAllText(SaveManager.GetSavePath(1), Save130);
             GameBoot.ToMainMenu();
-            var slot = OpenSlot(1);
+            var slot = GameBoot.Slot(1);
             Load(() => GameBoot.Click(slot, "Load"));
 
             Assert.Equal(Save130, File.ReadAllText(Directory.GetFiles(FileIn("_backup"), "save_1_*.bak").Single()));
@@ -241,7 +235,7 @@ namespace Game.Tests.Saves
             File.WriteAllText(FileIn("Maps", "5.map"), "");
             GameBoot.ToMainMenu();
 
-            var slots = OpenSlot(0).transform.parent.GetComponentsInChildren<UISelectSaveSlot>(true);
+            var slots = GameBoot.Slot(0).transform.parent.GetComponentsInChildren<UISelectSaveSlot>(true);
             string Shown(int slot) => string.Join("|", slots[slot].GetComponentsInChildren<TextMeshProUGUI>()
                 .Where(i => i.transform.parent.name == "InProgress").Select(i => i.text));
             bool IsEmpty(UISelectSaveSlot slot) => slot.GetComponentsInChildren<Transform>(true).First(i => i.name == "Empty").gameObject.activeSelf;
@@ -274,7 +268,7 @@ namespace Game.Tests.Saves
             GameBoot.NewGame(2);
             GameBoot.Open(WindowType.PauseMenu, Input.OnEscDown);
             GameBoot.Open(WindowType.MainMenu, () => GameBoot.Click(PauseMenu, "ExitToMainMenu"));
-            var slot = OpenSlot(2);
+            var slot = GameBoot.Slot(2);
             GameBoot.Click(slot, "Delete");
             GameBoot.Click(GameBoot.UI.GetComponentsInChildren<UIAlert>(true).Single(), "Accept");
             GameBoot.Open(WindowType.MainMenu, () => GameBoot.Click(GameBoot.Window<UISelectSaveMenu>(WindowType.SelectSaveMenu), "Back"));

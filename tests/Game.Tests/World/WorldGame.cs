@@ -39,18 +39,11 @@ namespace Game.Tests.World
         }
 
         /// <summary>
-        /// From the main menu: loads slot 0 and steps until the loading screen has faded away.
+        /// From the main menu: loads slot 0 and lets the loaded game run a few frames.
         /// </summary>
         public static void LoadSlot()
         {
-            var loadingScreen = GameBoot.UI.GetComponentsInChildren<Transform>(true).First(i => i.name == "LoadingScreen").gameObject;
-            GameBoot.Open(WindowType.SelectSaveMenu, () => GameBoot.Click(GameBoot.UI, "SelectSlot"));
-            GameBoot.Click(GameBoot.UI.GetComponentsInChildren<UISelectSaveSlot>(true)[0], "Load");
-            if (!EngineLoop.StepUntil(() => loadingScreen.activeSelf, GameBoot.MAX_FRAMES) || !EngineLoop.StepUntil(() => !loadingScreen.activeSelf, GameBoot.MAX_FRAMES))
-            {
-                throw new TimeoutException("The save did not load. Errors:\n" + GameBoot.Errors);
-            }
-
+            GameBoot.LoadSlot();
             EngineLoop.Step(20);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET: plays a Steam client running this app, with stats and achievements kept in memory for the run.
+// Stand-in for Steamworks.NET: plays a Steam client on which this app is not owned unless a test says so; stats and achievements are kept in memory for the run.
 using System;
 using System.Collections.Generic;
 
@@ -54,6 +54,12 @@ namespace Steamworks
 		internal static readonly Queue<Action> Pending = new Queue<Action>();
 
 		/// <summary>
+		/// Stand-in only: whether the signed-in user owns this app. Only a test's own call sets it;
+		/// EngineLoop.Reset clears it.
+		/// </summary>
+		public static bool IsAppOwned;
+
+		/// <summary>
 		/// The client has launched this very app, so no restart is needed.
 		/// </summary>
 		public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
@@ -62,10 +68,13 @@ namespace Steamworks
 			return false;
 		}
 
+		/// <summary>
+		/// Fails, as the client's does, when the user has no licence for the app.
+		/// </summary>
 		public static bool Init()
 		{
-			IsRunning = true;
-			return true;
+			IsRunning = IsAppOwned;
+			return IsRunning;
 		}
 
 		public static void Shutdown()

@@ -113,7 +113,7 @@ namespace UnityEngine
 
 		static bool IsInteractable(Transform t) => t == null || (t.GetComponent<CanvasGroup>()?.interactable ?? true) && IsInteractable(t.parent);
 
-		// Destroys every object and scene and clears time, caches and prefs in memory (the hooks stay).
+		// Destroys every object and scene and clears time, caches, prefs in memory and the app's ownership (the hooks stay).
 		public static void Reset()
 		{
 			foreach (var go in Engine.Objects.ToArray())
@@ -131,6 +131,7 @@ namespace UnityEngine
 			Time.Reset();
 			Application.QuitRequested = false;
 			Application.isFocused = true;
+			Steamworks.SteamAPI.IsAppOwned = false;
 		}
 
 		public static void SetApplicationFocus(bool hasFocus)

@@ -38,6 +38,7 @@ namespace Game.Tests.Meta
         {
             Meta.ResetServices();
             GameBoot.Start();
+            SteamAPI.IsAppOwned = true;
             GameBoot.ToMainMenu();
 
             Meta.PlayFirstQuest();
@@ -52,10 +53,24 @@ namespace Game.Tests.Meta
         }
 
         [Fact]
+        public void Without_the_app_owned_steam_gets_nothing_and_the_unlock_is_cached()
+        {
+            Meta.ResetServices();
+            GameBoot.Start();
+            GameBoot.ToMainMenu();
+
+            Meta.PlayFirstQuest();
+            Assert.Empty(SteamUserStats.UnlockedAchievements);
+            Assert.Equal(QUEST_FIRST, PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
         public void A_limited_content_build_caches_them_once_each_and_the_next_full_start_unlocks_them_at_the_end_of_boot()
         {
             Meta.ResetServices();
             GameBoot.Start();
+            SteamAPI.IsAppOwned = true;
             Meta.LimitContent();
             GameBoot.ToMainMenu();
             Assert.Contains("demo_v" + Application.version, Meta.Texts(GameBoot.UI));
@@ -69,6 +84,7 @@ namespace Game.Tests.Meta
             Assert.Equal(string.Join(";", QUEST_FIRST, UPGRADES_HALF, RESEARCH_FIRST), PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
 
             GameBoot.Restart();
+            SteamAPI.IsAppOwned = true;
             GameBoot.ToMainMenu();
 
             Assert.Equal(new[] { QUEST_FIRST, RESEARCH_FIRST, UPGRADES_HALF }.OrderBy(i => i), SteamUserStats.UnlockedAchievements.OrderBy(i => i));

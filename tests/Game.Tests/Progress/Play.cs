@@ -35,7 +35,6 @@ namespace Game.Tests.Progress
         {
             var path = GameBoot.Start();
             GameBoot.ToMainMenu();
-            Steamworks.SteamUserStats.UnlockedAchievements.Clear();
             GameAnalyticsSDK.GameAnalytics.ProgressionEvents.Clear();
             GameBoot.NewGame(isHardMode: isHardMode);
             return path;

@@ -5,7 +5,6 @@ using CALLENEX.Quests;
 using CALLENEX.UI;
 using Game.Tests.Boot;
 using GameAnalyticsSDK;
-using Steamworks;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Progress.Play;
@@ -45,7 +44,7 @@ namespace Game.Tests.Progress
             OpenBuildMenu();
             Assert.True(Quest("quest.main.01").IsComplete);
             Assert.True(Button(Panel(PanelType.FunctionButtonsPanel), "Research").interactable);
-            Assert.Contains("achievements.quest_first", SteamUserStats.UnlockedAchievements);
+            Assert.Equal("achievements.quest_first", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
             Assert.Equal(new[] { (GAProgressionStatus.Complete, "quest.main.01"), (GAProgressionStatus.Start, "quest.main.02") }, GameAnalytics.ProgressionEvents);
             Assert.True(File.Exists(Path.Combine(path, "save_0.sav")));
             Assert.Equal("1/1 0/2", Counts("quest.main.02"));

@@ -3,7 +3,6 @@ using CALLENEX.Research;
 using CALLENEX.UI;
 using Game.Tests.Boot;
 using I2.Loc;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -59,8 +58,8 @@ namespace Game.Tests.Progress
             Assert.False(Quest("quest.main.04").IsComplete);
             EngineLoop.Step(20);
             Assert.True(Quest("quest.main.04").IsComplete);
-            Assert.Contains("achievements.research_first", SteamUserStats.UnlockedAchievements);
-            Assert.Contains("achievements.research_construction_all", SteamUserStats.UnlockedAchievements);
+            Assert.Contains("achievements.research_first", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE).Split(';'));
+            Assert.Contains("achievements.research_construction_all", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE).Split(';'));
 
             // The forester it unlocks can be built from the build menu's second tier.
             GameBoot.Open(WindowType.BuildMenu, () => GameBoot.Click(Panel(PanelType.FunctionButtonsPanel), "Build"));

@@ -21,11 +21,13 @@ namespace CALLENEX.Composition
         public static T Load<T>(string path) where T : UnityEngine.Object => Resources.Load<T>(path);
 
         /// <summary>
-        /// A child of a UI object gets a RectTransform, as the editor gives it.
+        /// A child of a UI object gets a RectTransform, and every child its parent's layer, as the editor
+        /// gives them.
         /// </summary>
         public static GameObject Obj(string name, Transform parent = null, bool active = true, bool isUI = false)
         {
             var go = isUI || parent is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            if (parent != null) go.layer = parent.gameObject.layer;
             go.transform.SetParent(parent, false);
             go.SetActive(active);
             return go;

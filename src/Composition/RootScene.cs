@@ -82,6 +82,7 @@ namespace CALLENEX.Composition
         private static UIManager Ui(UiContext context)
         {
             var canvas = Obj("Canvas", null, true, true).transform;
+            canvas.gameObject.layer = LayerMask.NameToLayer("UI");
             canvas.With<Canvas>();
             var uiManager = context.UIManager = canvas.With<UIManager>();
 

@@ -43,6 +43,13 @@ namespace Game.Tests.Progress
             }
 
             Assert.Equal(16f, Cameras.MainCamera.orthographicSize);
+
+            // Over a panel the wheel does not zoom the map.
+            EventSystem.current.ObjectsUnderPointer.Add(Panel(PanelType.QuestPanel).gameObject);
+            Input.OnCameraZoom(new InputValue(Vector2.down));
+            EngineLoop.Step();
+            EventSystem.current.ObjectsUnderPointer.Clear();
+            Assert.Equal(16f, Cameras.MainCamera.orthographicSize);
             var heartlandView = Cameras.VirtualCameraPosition;
 
             // The compass lists the other locations; the mountains' shortcut fades over to them.

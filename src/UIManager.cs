@@ -296,7 +296,7 @@ public class UIManager : MonoBehaviour, IMPTService
     
     public void OpenPauseMenu()
     {
-        OpenWindow(WindowType.PauseMenu);
+        OpenWindow(WindowType.PauseMenu, new() { IsGameNeedPause = true });
     }
 
     public void ShowAlert(System.Action<bool> isAccept)

@@ -44,6 +44,12 @@ namespace Game.Tests.Progress
             Assert.Equal(0f, Speed());
             Input.OnEscDown();
             Assert.Equal(3f, Speed(), 3);
+
+            // So does the function panel's Pause button; the menu's Resume gives back 3x.
+            GameBoot.Open(WindowType.PauseMenu, () => GameBoot.Click(Panel(PanelType.FunctionButtonsPanel), "Pause"));
+            Assert.Equal(0f, Speed());
+            GameBoot.Click(GameBoot.UI.GetWindowByType(WindowType.PauseMenu), "Resume");
+            Assert.Equal(3f, Speed(), 3);
             Assert.False(GameBoot.UI.HasOpenedWindow);
             Assert.Equal("", GameBoot.Errors);
         }

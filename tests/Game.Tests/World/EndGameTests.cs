@@ -24,7 +24,12 @@ namespace Game.Tests.World
                     ID = "quest.main.06", ArcID = "questarc.main",
                     Objectives = { new QuestsSaveSchema.ActiveQuestSchema.ActiveQuestObjectiveSchema { ID = 0 }, new QuestsSaveSchema.ActiveQuestSchema.ActiveQuestObjectiveSchema { ID = 1 } },
                 });
+                save.PlayerStatistic.ResourcesExtracted = 120;
+                save.PlayerStatistic.LinksCreated = 9;
                 save.PlayerStatistic.NodesBuilt = 7;
+                save.PlayerStatistic.NodesDestroyed = 2;
+                save.PlayerStatistic.SessionFirstLaunch = new System.DateTime(2026, 3, 14);
+                save.PlayerStatistic.SessionSpendTime = 5400;
             });
             var quests = WorldGame.Service<QuestManager>();
             var master = DataManager.GraphData.CurrentLocation;
@@ -76,8 +81,18 @@ namespace Game.Tests.World
                 return canvas.alpha == 1f;
             }, GameBoot.MAX_FRAMES));
 
-            Assert.Equal(new[] { "location.master: The plan is complete.", "location.mountains: Buildings raised: <size=48>7</size>" }, shown);
-            Assert.Equal(new[] { $"location.mountains at fade 1 from {new Vector2(60f, 150f)}", $"location.master at fade 1 from {new Vector2(1820f, 120f)}" }, switches);
+            // The level's producers go on meanwhile: one more resource extracted; play time goes on
+            // from the saved 1:30:00 by the time played since the start.
+            Assert.Equal(new[]
+            {
+                "location.master: The plan is complete.", "location.master: Resources extracted: <size=48>121</size>",
+                "location.master: Links created: <size=48>9</size>", "location.mountains: Buildings raised: <size=48>7</size>",
+                "location.mountains: Buildings demolished: <size=48>2</size>",
+                $"location.mountains: First launched: <size=48>{new System.DateTime(2026, 3, 14).ToShortDateString()}</size>",
+            }, shown.Take(6));
+            Assert.Matches(@"^location\.mountains: Play time: <size=48>01:3\d:\d\d</size>$", shown[6]);
+            Assert.Equal(7, shown.Count);
+            Assert.Equal(new[] { $"location.mountains at fade 1 from {new Vector2(120f, 145f)}", $"location.master at fade 1 from {new Vector2(1880f, 110f)}" }, switches);
             Assert.False(message.gameObject.activeSelf);
             Assert.Equal(0f, fader.color.a);
             Assert.False(GraphManager.IsGlobalChangesLock);

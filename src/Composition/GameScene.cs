@@ -256,6 +256,7 @@ namespace CALLENEX.Composition
                 .Set("_mouseOverPinData", assets.MouseOverPinData).Set("_computer", computer).Set("_colliderGenerator", colliderGenerator)
                 .Set("_waterResourceZoneConfig", dataStorage.GetConfig<ResourceZoneDataSO>("resourcezone.water"))
                 .Set("_waterLinkResearchConfig", dataStorage.GetConfig<ResearchConfigSO>("research.waterlinks"))
+                .Set("_researchSpeedModifiers", new[] { dataStorage.GetConfig<ResearchConfigSO>("research.linkspeed") })
                 .Set("View", view).Set("Follower", follower);
             return EngineLoop.MakePrefab(link.gameObject);
         }

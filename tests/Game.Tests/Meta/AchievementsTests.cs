@@ -48,7 +48,7 @@ namespace Game.Tests.Meta
             Assert.Contains(AnalyticsService.Instance.Events, i => i.EventName == "questComplete" && (string)i.Parameters["quest_id"] == "quest.main.01");
 
             Research("Sharp saws");
-            Assert.Equal(new[] { QUEST_FIRST, RESEARCH_FIRST, UPGRADES_HALF }.OrderBy(i => i), SteamUserStats.UnlockedAchievements.OrderBy(i => i));
+            Assert.Equal(new[] { QUEST_FIRST, RESEARCH_FIRST }.OrderBy(i => i), SteamUserStats.UnlockedAchievements.OrderBy(i => i));
             Assert.Equal("", GameBoot.Errors);
         }
 
@@ -60,13 +60,18 @@ namespace Game.Tests.Meta
             GameBoot.ToMainMenu();
 
             Meta.PlayFirstQuest();
+            Research("Sharp saws");
+            Research("Bigger storage");
+            // Half of the upgrades are researched again: the cache keeps that achievement once.
+            Research("Quick haulage");
+
             Assert.Empty(SteamUserStats.UnlockedAchievements);
-            Assert.Equal(QUEST_FIRST, PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
+            Assert.Equal(string.Join(";", QUEST_FIRST, RESEARCH_FIRST, UPGRADES_HALF), PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
             Assert.Equal("", GameBoot.Errors);
         }
 
         [Fact]
-        public void A_limited_content_build_caches_them_once_each_and_the_next_full_start_unlocks_them_at_the_end_of_boot()
+        public void A_limited_content_build_caches_them_and_the_next_full_start_unlocks_them_at_the_end_of_boot()
         {
             Meta.ResetServices();
             GameBoot.Start();
@@ -77,11 +82,10 @@ namespace Game.Tests.Meta
 
             Meta.PlayFirstQuest();
             Research("Sharp saws");
-            // Half of the upgrades are researched again: the cache keeps that achievement once.
             Research("Bigger storage");
 
             Assert.Empty(SteamUserStats.UnlockedAchievements);
-            Assert.Equal(string.Join(";", QUEST_FIRST, UPGRADES_HALF, RESEARCH_FIRST), PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
+            Assert.Equal(string.Join(";", QUEST_FIRST, RESEARCH_FIRST, UPGRADES_HALF), PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
 
             GameBoot.Restart();
             SteamAPI.IsAppOwned = true;

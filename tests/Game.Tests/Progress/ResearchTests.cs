@@ -1,6 +1,7 @@
 using System.Linq;
 using CALLENEX.Research;
 using CALLENEX.UI;
+using Dreamteck.Splines;
 using Game.Tests.Boot;
 using I2.Loc;
 using UnityEngine;
@@ -88,6 +89,13 @@ namespace Game.Tests.Progress
             Assert.Equal(6, Stock("stuff.wood"));
             EngineLoop.Step(RESEARCH_FRAMES_AT_3X + 10);
             Assert.Equal(4.5f, sawmill.GetProductionTime(false));
+
+            // Quick haulage speeds up the followers of the links already built.
+            var follower = Meta.Meta.Field<SplineFollower>(DataManager.GraphData.GraphLocationLinks[Location].First().Follower, "_follower");
+            Assert.Equal(1f, follower.followSpeed);
+            Press("research.linkspeed");
+            EngineLoop.Step(RESEARCH_FRAMES_AT_3X + 10);
+            Assert.Equal(1.5f, follower.followSpeed);
             Assert.Equal("", GameBoot.Errors);
         }
     }

@@ -59,8 +59,9 @@ namespace Game.Tests.Progress
             Assert.False(Quest("quest.main.04").IsComplete);
             EngineLoop.Step(20);
             Assert.True(Quest("quest.main.04").IsComplete);
-            Assert.Contains("achievements.research_first", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE).Split(';'));
-            Assert.Contains("achievements.research_construction_all", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE).Split(';'));
+            var cachedAchievements = PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE).Split(';');
+            Assert.Contains("achievements.research_first", cachedAchievements);
+            Assert.Contains("achievements.research_construction_all", cachedAchievements);
 
             // The forester it unlocks can be built from the build menu's second tier.
             GameBoot.Open(WindowType.BuildMenu, () => GameBoot.Click(Panel(PanelType.FunctionButtonsPanel), "Build"));

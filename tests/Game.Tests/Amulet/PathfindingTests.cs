@@ -54,6 +54,20 @@ public class PathfindingTests
 	}
 
 	[Fact]
+	public void FlowFieldMadeAgainLeadsToTheNewTarget()
+	{
+		var field = new FlowField(new Vector2i(5, 3), Walls, 1);
+		field.CreatePath(Target);
+		field.CreatePath(Start);
+
+		var path = new List<Vector2i> { Target };
+		while (path.Count < 20 && field.GetNextPoint(path[^1], out var next)) path.Add(next);
+
+		Assert.Equal(Start, path[^1]);
+		Assert.DoesNotContain(path, IsWall);
+	}
+
+	[Fact]
 	public void AStarFindsTheShortestWalkWithEveryHeuristic()
 	{
 		foreach (HeuristicFormula formula in Enum.GetValues<HeuristicFormula>())

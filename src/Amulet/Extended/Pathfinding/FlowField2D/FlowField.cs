@@ -40,6 +40,10 @@ namespace Amulet.Extended.Pathfinding.FlowField2D {
         /// costs.
         /// </summary>
         public void CreatePath(Vector2i targetPoint) {
+            foreach(FlowFieldTile tile in _grid) {
+                tile.SetBestCost(ushort.MaxValue);
+                tile.SetBestDirection(FlowFieldDirection.None);
+            }
             CreateIntegrationField(_grid, _grid[ToID(targetPoint)]);
             CreateFlowField(_grid);
         }

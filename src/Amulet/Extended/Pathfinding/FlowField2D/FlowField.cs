@@ -52,7 +52,7 @@ namespace Amulet.Extended.Pathfinding.FlowField2D {
         private int ToID(int x, int y) => y * _size.x + x;
 
         private void CreateIntegrationField(FlowFieldTile[] grid, FlowFieldTile destinationTile) {
-            // Cost spreads outward over cardinal neighbours, and a tile is requeued whenever its
+            // Cost spreads outward over passable cardinal neighbours, and a tile is requeued whenever its
             // total drops, so uneven costs still settle. On open ground the target's neighbours
             // get 1 and the tiles beyond them get 2.
             destinationTile.SetBestCost(0);
@@ -65,7 +65,7 @@ namespace Amulet.Extended.Pathfinding.FlowField2D {
                 List<FlowFieldTile> neighbourTiles = GetNeighbourTiles(grid, currentTile.Position, FlowFieldDirection.CardinalDirections);
 
                 foreach(FlowFieldTile neighbour in neighbourTiles) {
-                    if(neighbour.Cost + currentTile.BestCost < neighbour.BestCost) {
+                    if(neighbour.Cost < byte.MaxValue && neighbour.Cost + currentTile.BestCost < neighbour.BestCost) {
                         neighbour.SetBestCost(neighbour.Cost + currentTile.BestCost);
                         tilesToCheck.Enqueue(neighbour);
                     }

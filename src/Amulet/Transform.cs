@@ -23,7 +23,6 @@ namespace Amulet
 			get => _position;
 			set
 			{
-				_prevPosition = _position;
 				_position = value;
 			}
 		}
@@ -33,7 +32,6 @@ namespace Amulet
 			get => _rotation;
 			set
 			{
-				_prevRotation = _rotation;
 				_rotation = value;
 			}
 		}
@@ -43,14 +41,13 @@ namespace Amulet
 			get => _scale;
 			set
 			{
-				_prevScale = _scale;
 				_scale = value;
 			}
 		}
 
 		public Transform(){}
 		/// <summary>
-		/// Sets _prevPosition to the zero vector, so Update fires OnPositionChanged on the first
+		/// Leaves _prevPosition at the zero vector, so Update fires OnPositionChanged on the first
 		/// frame unless position is zero.
 		/// </summary>
 		public Transform(Vector2f position) 

@@ -30,14 +30,15 @@ namespace Amulet
         }
 
         /// <summary>
-        /// Objects without a Transform are ignored, and any object followed earlier keeps its
-        /// handler attached.
+        /// Objects without a Transform are ignored, and any object followed earlier has its
+        /// handler detached.
         /// </summary>
         public void Follow(GameObject gameObject)
         {
             if(gameObject.Transform == null)
                 return;
             
+            Destroy();
             _followGameObject = gameObject;
             gameObject.Transform.OnPositionChanged += OnFollowPositionChanged;
         }

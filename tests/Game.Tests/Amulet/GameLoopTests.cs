@@ -17,14 +17,17 @@ public class GameLoopTests
 		public bool GetKeyStatus(KeyCode keyCode) => keyCode == KeyCode.F10 && IsF10Down;
 	}
 
-	private sealed class NoCamera : ICameraManager
+	private sealed class Lens : ICameraManager
 	{
-		public void SetPosition(Vector2f pos) { }
+		public readonly List<Vector2f> Shots = new();
+		public void SetPosition(Vector2f pos) => Shots.Add(pos);
 	}
 
 	private sealed class TestGameManager : BaseGameManager
 	{
-		public TestGameManager(IInputPoller inputPoller) : base(inputPoller, new NoCamera()) { }
+		public TestGameManager(IInputPoller inputPoller, Lens lens = null) : base(inputPoller, lens ?? new Lens()) { }
+
+		public void Follow(GameObject target) => _camera.Follow(target);
 
 		protected override InputMap CreateInputMap() => new(new Dictionary<Enum, List<InputAction>>
 		{
@@ -49,8 +52,9 @@ public class GameLoopTests
 
 	private sealed class Mover : GameObject
 	{
+		public Vector2f Step = new(1, 0);
 		public Mover(params Component[] components) : base(components) { }
-		public override void Update() => Transform.Position += new Vector2f(1, 0);
+		public override void Update() => Transform.Position += Step;
 	}
 
 	[Fact]
@@ -72,6 +76,27 @@ public class GameLoopTests
 		Assert.Equal(new[] { new Vector2f(1, 0), new Vector2f(2, 0), new Vector2f(3, 0) }, moves);
 		Assert.Equal(0.05f, Time.DeltaTime, 5);
 		Assert.False(mover.IsActive());
+	}
+
+	[Fact]
+	public void CameraFollowsOnlyTheLatestObjectAndEachOfItsMoves()
+	{
+		var lens = new Lens();
+		var game = new TestGameManager(new Keys(), lens);
+		using var _ = game.Init();
+		var first = new Mover(new Transform());
+		var second = new Mover(new Transform()) { Step = new Vector2f(0, 0) };
+
+		game.Follow(first);
+		game.Update(0.1);
+		game.Follow(second);
+		// Set here, then set again to the same value by the object's own Update in the frame.
+		second.Transform.Position = new Vector2f(5, 5);
+		game.Update(0.1);
+		first.Destroy();
+		second.Destroy();
+
+		Assert.Equal(new[] { new Vector2f(1, 0), new Vector2f(5, 5) }, lens.Shots);
 	}
 
 	[Fact]

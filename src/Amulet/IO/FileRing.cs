@@ -27,7 +27,7 @@ namespace Amulet.IO {
                 () => {
                     // Makes the parent folder first. DirRing records its own status, and it only
                     // shows here if the write then throws.
-                    DirRing.Create(Path.GetDirectoryName(path));
+                    DirRing.Create(Path.GetDirectoryName(Path.GetFullPath(path)));
                     File.WriteAllText(path, data);
                 }
             );

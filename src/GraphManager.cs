@@ -428,9 +428,9 @@ public class GraphManager : MBSingleton<GraphManager>
 
     private BasePin FindTargetPin(string nodeID, StuffType linkStuffType, PinType pinType)
     {
-        // GetNodeByEntityID is dereferenced directly here, with no null check. The first input or
-        // output pin whose stuff type matches, or which accepts Any, is chosen.
-        return GraphData.GetNodeByEntityID(nodeID).PinsList
+        // A missing node gives null, so the link is dropped. The first input or output pin whose
+        // stuff type matches, or which accepts Any, is chosen.
+        return GraphData.GetNodeByEntityID(nodeID)?.PinsList
             .FindAll(i => i.Config.PinType == pinType)
             .FirstOrDefault(i => i.Config.StuffType == linkStuffType || i.Config.StuffType == DataManager.StuffTypes.Any);
     }

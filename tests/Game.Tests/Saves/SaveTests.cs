@@ -195,12 +195,17 @@ namespace Game.Tests.Saves
         public void Loading_a_1_3_save_backs_it_up_migrates_it_and_rebuilds_its_graph()
         {
             GameBoot.Start();
-            File.WriteAllText(SaveManager.GetSavePath(1), Save130);
+            // A second link runs to a node the save does not hold: it is dropped.
+            var save130 = JObject.Parse(Save130);
+            var lost = (JObject)save130["Links"][0].DeepClone();
+            lost["InNodeID"] = "Sawmill_2";
+            ((JArray)save130["Links"]).Add(lost);
+            File.WriteAllText(SaveManager.GetSavePath(1), save130.ToString());
             GameBoot.ToMainMenu();
             var slot = GameBoot.Slot(1);
             Load(() => GameBoot.Click(slot, "Load"));
 
-            Assert.Equal(Save130, File.ReadAllText(Directory.GetFiles(FileIn("_backup"), "save_1_*.bak").Single()));
+            Assert.Equal(save130.ToString(), File.ReadAllText(Directory.GetFiles(FileIn("_backup"), "save_1_*.bak").Single()));
             var save = (JObject)JToken.Parse(Graph(1));
             // Positions move from the old bounds of the master location to its new ones (100 up).
             Assert.Equal("1.4.0", (string)save["System"]["Version"]);

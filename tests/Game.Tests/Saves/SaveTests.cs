@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -141,6 +142,22 @@ namespace Game.Tests.Saves
             generator.Generate(seed == 0 ? 1 : seed - 1, zones, ref schema);
             Assert.NotEqual(generated, Tiles());
             Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void A_map_generation_that_throws_ends_its_wait_with_the_error_logged()
+        {
+            GameBoot.Start();
+            // The wait GraphManager runs the random map generation in, here with a generation that fails.
+            var wait = (CustomYieldInstruction)Activator.CreateInstance(typeof(GraphManager).Assembly.GetType("WaitForThreadedTask"),
+                (Action)(() => throw new InvalidOperationException("The map did not generate.")));
+            IEnumerator Generate()
+            {
+                yield return wait;
+            }
+
+            Object.FindObjectOfType<GameManager>().StartCoroutine(Generate());
+            Assert.True(EngineLoop.StepUntil(() => GameBoot.Errors.Contains("The map did not generate."), GameBoot.MAX_FRAMES));
         }
 
         [Fact]

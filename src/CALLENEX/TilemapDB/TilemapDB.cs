@@ -329,6 +329,7 @@ namespace CALLENEX.TilemapDB
 				var decompressedMap = this.Decompress(bytes);
 
 				this._map = SerializationUtility.DeserializeValue<TilemapDBMap>(decompressedMap, DataFormat.Binary);
+				HasLoaded = true;
 			} catch (Exception e) {
 
 				// On failure the previous _map is kept and HasLoaded is not changed.

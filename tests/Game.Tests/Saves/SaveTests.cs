@@ -123,6 +123,10 @@ namespace Game.Tests.Saves
             var generated = Tiles();
             Assert.True(seed >= 0);
             Assert.True(File.Exists(FileIn("Maps", seed + ".map")));
+            // A map base reading the written map by its seed counts it as loaded.
+            var mapBase = ScriptableObject.CreateInstance<TilemapDB>();
+            mapBase.Load(seed.ToString());
+            Assert.True(mapBase.HasLoaded);
             Assert.NotEqual(classic, generated);
             Input.OnQuickSave();
             Assert.Equal(seed, (int)Saved(2)["System"]["MapSeed"]);

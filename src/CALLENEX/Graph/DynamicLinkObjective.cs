@@ -37,18 +37,21 @@ namespace CALLENEX.Graph {
 
         /// <summary>
         /// Without the nearest flag this returns the last created node of the type; otherwise it
-        /// picks the one closest to this marker.
+        /// picks the one closest to this marker. Either way, no node of the type marks the marker
+        /// not ready.
         /// </summary>
         private BaseNode FindTargetNode(ConstructionData constructionIDType, bool isNearestNode) {
             if (!isNearestNode) {
-                return DataManager.GraphData.GetLastCreatedNode(constructionIDType);
+                var lastNode = DataManager.GraphData.GetLastCreatedNode(constructionIDType);
+                if (lastNode == null) {
+                    _isReady = false;
+                }
+                return lastNode;
             }
             
             var nodes = DataManager.GraphData.GetNodesByConstructionType(constructionIDType);
             if (nodes.Count == 0) {
                 Debug.Log($"[CALLENEX] DynamicLinkObjective Error: Cant find {constructionIDType} node");
-                // Only the nearest search marks the marker not ready when no node of the type
-                // exists.
                 _isReady = false;
                 return null;
             }

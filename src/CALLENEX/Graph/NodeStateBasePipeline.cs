@@ -168,15 +168,14 @@ namespace CALLENEX.Graph
         private void GeneratePins(System.Collections.Generic.List<PinConfig> inPins,
             System.Collections.Generic.List<PinConfig> outPins)
         {
-            // IndexOf gives the first match, so a config listed twice takes the first slot's
-            // position.
-            foreach (var pinCfg in inPins)
-                OnNeedPinSpawn?.Invoke(pinCfg,
-                    NodeHelper.GetPinNodePosition(PinType.In, inPins.IndexOf(pinCfg), _config.NodeSize.x));
+            // Each pin takes the position of its own slot, so a config listed twice fills both.
+            for (int i = 0; i < inPins.Count; i++)
+                OnNeedPinSpawn?.Invoke(inPins[i],
+                    NodeHelper.GetPinNodePosition(PinType.In, i, _config.NodeSize.x));
 
-            foreach (var pinCfg in outPins)
-                OnNeedPinSpawn?.Invoke(pinCfg,
-                    NodeHelper.GetPinNodePosition(PinType.Out, outPins.IndexOf(pinCfg), _config.NodeSize.x));
+            for (int i = 0; i < outPins.Count; i++)
+                OnNeedPinSpawn?.Invoke(outPins[i],
+                    NodeHelper.GetPinNodePosition(PinType.Out, i, _config.NodeSize.x));
         }
     }
 }

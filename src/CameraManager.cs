@@ -103,8 +103,8 @@ public class CameraManager : MonoBehaviour, IMPTService
         VirtualCameraPosition = ClampCameraPosition(VirtualCameraPosition);
 
         // Shaders get the size normalised to 0..1 over 16..32, e.g. size 24 gives 0.5. The
-        // unclamped size is used here.
-        Shader.SetGlobalFloat(_cameraSizeShaderPropID, Mathf.InverseLerp(CAMERA_SIZE_MIN, CAMERA_SIZE_MAX, size));
+        // clamped size, the camera's own, is used here.
+        Shader.SetGlobalFloat(_cameraSizeShaderPropID, Mathf.InverseLerp(CAMERA_SIZE_MIN, CAMERA_SIZE_MAX, VirtualCameraSize));
     }
 
     /// <summary>
@@ -233,9 +233,9 @@ public class CameraManager : MonoBehaviour, IMPTService
         // The largest size that still fits the location is chosen on the tighter axis. With a
         // 40×20 area and a 16:9 screen, height binds, giving max 10.
         var newMaxSize = screenAspect < locationAspect ? _cachedCurrentLocationSizeY / 2f : _cachedCurrentLocationSizeX / screenAspect / 2f;
-        // If newMaxSize falls below 16, Mathf.Clamp returns that max, so the view never exceeds
-        // the location.
-        var newSize = Mathf.Clamp(targetSize, CAMERA_SIZE_MIN, newMaxSize);
+        // If newMaxSize falls below 16, the max wins over the min, so the view never exceeds the
+        // location.
+        var newSize = Mathf.Min(Mathf.Max(targetSize, CAMERA_SIZE_MIN), newMaxSize);
 
         return newSize;
     }

@@ -80,8 +80,11 @@ public class NodeState : MonoBehaviour
     private void OnDestroy()
     {
         _graphData.OnCurrentMissionZoneChanged -= OnCurrentMissionZoneChanged;
-        _statePipeline.OnStateChange -= OnStateChanged;
-        _statePipeline.OnNeedPinSpawn -= OnNeedPinSpawn;
+        if (_statePipeline != null)
+        {
+            _statePipeline.OnStateChange -= OnStateChanged;
+            _statePipeline.OnNeedPinSpawn -= OnNeedPinSpawn;
+        }
         _statePipeline?.Dispose();
     }
 

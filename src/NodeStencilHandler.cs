@@ -72,11 +72,11 @@ public class NodeStencilHandler : MonoBehaviour
 
     private void OnBecameInvisible()
     {
-        // Zero means no ID has been taken yet; the pool never hands out 0, so nothing is returned
-        // for it.
+        // Zero means no ID is held; the pool never hands out 0, so nothing is returned for it.
         if(_currentStencilIndex != 0)
         {
             _stencilIndexCount.Add(_currentStencilIndex);
+            _currentStencilIndex = 0;
         }
     }
 }

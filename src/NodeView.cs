@@ -487,13 +487,16 @@ public class NodeView : MonoBehaviour
 
         void LerpEnd(TokyoLerp _)
         {
+            _productionStatusAnimationQueue.Dequeue();
             PlayNextProductionStatusAnimationSequence();
         }
 
         _productionStatusAnimationQueue.Enqueue(lerp);
-        // Starting the head here can resume a lerp while an earlier one is still running, so two
-        // icons may move at once.
-        PlayNextProductionStatusAnimationSequence();
+        // The head plays until its end dequeues it, so only a lerp queued behind none starts here.
+        if (_productionStatusAnimationQueue.Count == 1)
+        {
+            PlayNextProductionStatusAnimationSequence();
+        }
     }
 
     private void PlayNextProductionStatusAnimationSequence()
@@ -503,7 +506,7 @@ public class NodeView : MonoBehaviour
             return;
         }
 
-        _productionStatusAnimationQueue.Dequeue().Resume();
+        _productionStatusAnimationQueue.Peek().Resume();
     }
 
     #endregion

@@ -112,9 +112,9 @@ public class WeatherManager : MonoBehaviour, IMPTService
         var locationBounds = maintenanceConstruction.Location.Bounds;
         var pointInBoundingBox = GetClosestPoint(constructionPosition, locationBounds);
         var rainBorderOffset = Random.Range(-RAIN_BORDER_OFFSET_MAX, RAIN_BORDER_OFFSET_MAX);
-        // Slides the spawn along the edge it landed on: vertical if on the left edge, otherwise
-        // horizontal.
-        var spawnOffsetPosition = pointInBoundingBox + (Mathf.Approximately(pointInBoundingBox.x, locationBounds.xMin) ? new Vector2(0, rainBorderOffset) : new Vector2(rainBorderOffset, 0));
+        // Slides the spawn along the edge it landed on: vertical if on the left or right edge,
+        // otherwise horizontal.
+        var spawnOffsetPosition = pointInBoundingBox + (Mathf.Approximately(pointInBoundingBox.x, locationBounds.xMin) || Mathf.Approximately(pointInBoundingBox.x, locationBounds.xMax) ? new Vector2(0, rainBorderOffset) : new Vector2(rainBorderOffset, 0));
         // Pushes the spawn 10 units further out from the building so the cloud starts outside the
         // location.
         var spawnPosition = spawnOffsetPosition + (spawnOffsetPosition - constructionPosition).normalized * 10f;

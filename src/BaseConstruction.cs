@@ -152,10 +152,10 @@ public class BaseConstruction : MonoBehaviour
         {
             case ProductionStatusType.Normal:
             {
-                // Coming back from NoResources does not restart here, because StartProduction
-                // itself sets Normal just before it begins a recipe, and restarting would recurse
-                // into it.
-                if (previousStatus != ProductionStatusType.NoResources)
+                // Coming back from NoResources or NoMaintenance does not restart here, because
+                // StartProduction itself sets Normal just before it begins a recipe, and restarting
+                // would recurse into it.
+                if (previousStatus != ProductionStatusType.NoResources && previousStatus != ProductionStatusType.NoMaintenance)
                 {
                     StartProduction();
                 }

@@ -94,9 +94,13 @@ namespace Game.Tests.Links
             var far = save.Node("F", "sawmill", 50, 140);
             far.IncomeStorage = new() { ["stuff.wood"] = 2 };
             far.MaintenanceTimeLeft = -1f;
+            var idle = save.Node("W", "sawmill", 32, 133);
+            idle.IncomeStorage = new() { ["stuff.wood"] = 4 };
+            idle.MaintenanceTimeLeft = -1f;
             save.Node("P", "pillar", 26, 134).OutcomeStorage = new() { ["stuff.stone"] = 2 };
             LinkSave.Load(save);
-            BaseNode sawmill = Node("M"), outOfReach = Node("F");
+            BaseNode sawmill = Node("M"), outOfReach = Node("F"), waiting = Node("W");
+            Assert.Equal(ProductionStatusType.NoMaintenance, waiting.Construction.ProductionStatus);
             Assert.Equal(ProductionStatusMessageType.OutOfStorageRadius, outOfReach.Construction.ProductionStatusMessage.Value);
 
             // Out of stone, the sawmill stops mid-recipe and shows it.
@@ -107,6 +111,9 @@ namespace Game.Tests.Links
 
             // Stone brought into the storage is taken as maintenance: the sawmill runs again.
             Drag(Node("P").Pin(PinType.Out), Node("S").Pin(PinType.In));
+            // The sawmill that waited with no recipe running starts one recipe, taking its wood once.
+            Assert.True(EngineLoop.StepUntil(() => waiting.Construction.ProductionStatus == ProductionStatusType.Normal, 60 * 15));
+            Assert.Equal(2, waiting.Construction.IncomeStorage.Single().Value);
             Assert.True(EngineLoop.StepUntil(() => sawmill.Construction.ProductionStatus == ProductionStatusType.Normal, 60 * 15));
             Assert.True(sawmill.Construction.MaintenanceTimeLeft.Value > 170f);
             EngineLoop.Step(30);

@@ -369,11 +369,11 @@ public class BaseConstruction : MonoBehaviour
             randomRecipeIndex = recipeIndexes.First();
         }
 
-        // When every ready recipe lies above the last one, the highest is taken instead of the
-        // nearest. For example, after index 0 with 1 and 2 ready, index 2 wins over 1.
+        // When every ready recipe lies above the last one, the nearest is taken. For example,
+        // after index 0 with 1 and 2 ready, index 1 wins over 2.
         if (foundIndexes.Count == recipeIndexes.Count)
         {
-            randomRecipeIndex = recipeIndexes.Last();
+            randomRecipeIndex = recipeIndexes.First();
         }
 
         if (randomRecipeIndex == -1)

@@ -323,10 +323,13 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
             Follower.UpdateSpeedModifiers();
         }
 
-        if (config == _waterLinkResearchConfig)
+        // Only common links become water links, as PreActivate does for new ones; train links
+        // keep their own behaviour and points.
+        if (config == _waterLinkResearchConfig && BehaviourType == LinkBehaviourType.Common)
         {
-            // The new behaviour gets no computer points or save applied here.
+            BehaviourType = LinkBehaviourType.Water;
             _behaviour = new WaterLinkBehaviour(this, _computer, _waterResourceZoneConfig.ID);
+            View.SetCostText(_behaviour.GetCost().Stuff.LocTerm());
         }
     }
     

@@ -128,7 +128,11 @@ namespace Game.Tests.Links
             save.Node("W", "storage", 72, 144);
             save.Node("B", "sawmill", 64, 128);
             save.Node("E", "storage", 90, 124);
+            save.Node("C", "sawmill", 64, 116);
             save.Link("A", "W", "oakplank");
+            save.Link("C", "E", "oakplank");
+            save.Links.Last().BehaviourType = LinkBehaviourType.Train;
+            save.Links.Last().IsPaidOff = true;
             LinkSave.Load(save);
 
             Drag(Node("B").Pin(PinType.Out), Node("E").Pin(PinType.In));
@@ -139,6 +143,7 @@ namespace Game.Tests.Links
             Assert.True(EngineLoop.StepUntil(() => research.IsComplete, 60 * 5));
             // The link made before the research now crosses the water with the storage moved over it.
             var link = Node("A").Pin(PinType.Out).Links.Single();
+            Assert.Equal(LinkBehaviourType.Water, link.BehaviourType);
             DragNode(Node("W"), new Vector3(18f, 0f));
             Assert.False(link.IsOverlap);
             Assert.Equal(18, Stock("oakplank"));
@@ -148,6 +153,11 @@ namespace Game.Tests.Links
             Drag(Node("B").Pin(PinType.Out), Node("E").Pin(PinType.In));
             Assert.Equal(LinkBehaviourType.Water, Node("B").Pin(PinType.Out).Links.Single().BehaviourType);
             Assert.Equal(16, Stock("oakplank"));
+
+            // The train link stays one: moved with its node, it still leaves the pin level before it turns.
+            DragNode(Node("C"), new Vector3(0f, -2f));
+            var train = Node("C").Pin(PinType.Out).Links.Single().GetComponent<Dreamteck.Splines.SplineComputer>();
+            Assert.Equal(train.GetPoint(0).position.y, train.GetPoint(1).position.y, 3);
             Assert.Equal("", GameBoot.Errors);
         }
     }

@@ -592,10 +592,6 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         
         bool nodeOverlapped = OverlapHelper.OverlapSplineNodes(Bounds, _splinePath, _graphData.GraphLocationNodes[Location],
             ref _overlappedNodes);
-        // Subscriptions are added only when IsOverlap is already true, and CheckOverlapClear has
-        // just set it false, so on this path no node events are subscribed unless IsOverlap was
-        // set elsewhere in between.
-        CheckOverlapSubscribeNodes();
         
         bool resourceZoneOverlap = false;
         foreach (BaseResourceZone baseResourceZone in _availableForCheckResourceZones)
@@ -620,6 +616,8 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         bool customOverlap = _behaviour.CheckOverlap();
 
         IsOverlap = nodeOverlapped || resourceZoneOverlap || customOverlap;
+        // Subscribed once IsOverlap is set, so a dragged or destroyed overlapped node rechecks the link.
+        CheckOverlapSubscribeNodes();
         UpdateLinkVisualStatus();
     }
 

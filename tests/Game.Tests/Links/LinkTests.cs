@@ -79,6 +79,24 @@ namespace Game.Tests.Links
         }
 
         [Fact]
+        public void A_link_across_a_node_is_free_again_once_the_node_moves_away()
+        {
+            var save = LinkSave.New();
+            save.Node("A", "sawmill", 20, 140);
+            save.Node("C", "pillar", 29, 139);
+            save.Node("S", "storage", 40, 140);
+            save.Link("A", "S", "oakplank");
+            save.Links.Last().IsOverlap = true;
+            LinkSave.Load(save);
+            var link = Node("A").Pin(PinType.Out).Links.Single();
+            Assert.True(link.IsOverlap);
+
+            DragNode(Node("C"), new Vector3(0f, 8f));
+            Assert.False(link.IsOverlap);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
         public void Train_links_are_chosen_on_their_tab_and_paid_once()
         {
             var save = LinkSave.New();

@@ -254,9 +254,9 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         Follower.OnChangePosition += OnFollowerChangePosition;
         _graphData.OnCurrentMissionZoneChanged += OnCurrentMissionZoneChanged;
         
-        // Subscribes on the storage of the location current at activation time, not on Location;
-        // AddTo ties the subscription's lifetime to this object, so Dispose does not remove it.
-        DataManager.GraphData.GlobalStuffStorage[_graphData.CurrentLocation.ID].ObserveReplace().Subscribe((x) =>
+        // Subscribes on the storage of the link's own location; AddTo ties the subscription's
+        // lifetime to this object, so Dispose does not remove it.
+        DataManager.GraphData.GlobalStuffStorage[Location.ID].ObserveReplace().Subscribe((x) =>
         {
             _behaviour.OnGlobalStuffStorage(x);
         }).AddTo(this);

@@ -104,6 +104,11 @@ namespace Game.Tests.Links
             save.Node("B", "sawmill", 20, 124);
             save.Node("S", "storage", 30, 132);
             save.Node("T", "storage", 30, 148);
+            // An unpaid train link in the mountains waits on the mountains' stock, not on this one.
+            save.Node("MA", "sawmill", 1800, 110);
+            save.Node("MS", "storage", 1820, 100);
+            save.Link("MA", "MS", "oakplank");
+            save.Links.Last().BehaviourType = LinkBehaviourType.Train;
             LinkSave.Load(save);
             Assert.Equal(2, Stock("train"));
 

@@ -708,10 +708,9 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         int splinePathIndex = 0;
         for (int i = 0; i < FIXED_SPLINE_PATH_SIZE; i++)
         {
-            // Spreads the 24 samples over the clip range; because i stops at 23, the last sample
-            // lands one step short of clipRange.y. For a range 0..1 the samples run 0, 1/24, ...
-            // 23/24.
-            float pos = Math.Remap(i, 0, FIXED_SPLINE_PATH_SIZE, clipRange.x, clipRange.y);
+            // Spreads the 24 samples over the clip range, the last one on clipRange.y. For a range
+            // 0..1 the samples run 0, 1/23, ... 1.
+            float pos = Math.Remap(i, 0, FIXED_SPLINE_PATH_SIZE - 1, clipRange.x, clipRange.y);
             SplineSample evaluate = _computer.Evaluate(pos);
             // Rotating forward by 90 degrees gives the spline normal, scaled by the sample size so
             // thicker parts of the spline get a wider outline.

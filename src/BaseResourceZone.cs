@@ -117,17 +117,19 @@ public class BaseResourceZone : BaseGraphEntity
 
     private void RenderSingleTile(Vector3Int pos)
     {
-        // One cell with no detail layers, 3x3 with level one and 5x5 with level two. The block
-        // starts at pos, not centered on it.
+        // One cell with no detail layers, 3x3 with level one and 5x5 with level two, centered on
+        // pos.
         var bounds = new BoundsInt(pos, Vector3Int.one);
 
         if (_levelOneTilemap != null)
         {
+            bounds.position = pos - new Vector3Int(1, 1, 0);
             bounds.size = Vector3Int.one * 3;
         }
 
         if (_levelTwoTilemap != null)
         {
+            bounds.position = pos - new Vector3Int(2, 2, 0);
             bounds.size = Vector3Int.one * 5;
         }
 

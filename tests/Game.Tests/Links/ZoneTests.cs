@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using CALLENEX.TilemapDB;
 using Game.Tests.Boot;
 using UnityEngine;
+using UnityEngine.Tilemaps;
 using Xunit;
 using static Game.Tests.Links.LinkPlay;
 using TilemapDB = CALLENEX.TilemapDB.TilemapDB;
@@ -34,6 +36,13 @@ namespace Game.Tests.Links
             var taken = mined.Except(Forest(Node("G"))).Single();
             Assert.True(Node("G").Construction.OutcomeStorage.Single().Value > 0);
             Assert.True(Node("L").Construction.OutcomeStorage.Single().Value > 0);
+            // The detail layer is redrawn all around a grown or taken tile.
+            var details = Object.FindObjectOfType<ResourceZoneManager>().ResourceZones.First(i => i.Config.ID == "resourcezone.forest")
+                .GetComponentsInChildren<Tilemap>().First(i => i.name == "Details");
+            foreach (var cell in new[] { grown, taken }.SelectMany(Around))
+            {
+                Assert.Equal(Db.HasTile(0, cell.x, cell.y, TilemapDBTileType.LEVEL_ONE), details.HasTile(cell));
+            }
 
             Drag(Node("L").Pin(PinType.Out), Node("W").Pin(PinType.In));
             var underLink = Node("W").Pin(PinType.In).Links.Single().OverlappedTiles["resourcezone.forest"].ToList();
@@ -55,6 +64,9 @@ namespace Game.Tests.Links
         private static TilemapDB Db => Resources.Load<TilemapDB>("Data/TilemapDB");
 
         private static bool HasForest(Vector3Int tile) => Db.HasTile(0, tile.x, tile.y);
+
+        private static IEnumerable<Vector3Int> Around(Vector3Int tile) =>
+            Enumerable.Range(-1, 3).SelectMany(x => Enumerable.Range(-1, 3).Select(y => tile + new Vector3Int(x, y, 0)));
 
         /// <summary>
         /// The forest tiles around a node, as far as its influence reaches.

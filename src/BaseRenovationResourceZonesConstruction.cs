@@ -218,11 +218,11 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
         UpdateResourceZoneInRadius();
         
         int totalAvailable = _inRadiusTiles.Count(i => !i.IsUnreachable);
-        // The denominator is zero when no tile counts for efficiency. The float division then
-        // gives infinity or NaN before the clamp.
+        // Every reachable tile counts for efficiency, so with none counting none is reachable
+        // either; the denominator is kept at one or more and that gives 0, not NaN.
         int totalEfficiency = Mathf.CeilToInt(_inRadiusTiles.Count(i => i.IsEfficiency) * EFFICIENCY_AREA_THRESHOLD);
         
-        _efficiency = TokyoEasings.Ease(Mathf.Clamp01((float)totalAvailable / (float)totalEfficiency));
+        _efficiency = TokyoEasings.Ease(Mathf.Clamp01((float)totalAvailable / (float)Mathf.Max(totalEfficiency, 1)));
 
         BaseNode.View.SetEfficiency(_efficiency);
     }

@@ -383,10 +383,10 @@ namespace CALLENEX.Data
             // part of it.
             UpdateGlobalStuffStat(location.ID, stuffType, count);
 
-            // If there is not enough room, only the space that is free is added. A negative free
-            // space would lower the stock.
+            // If there is not enough room, only the space that is free is added; with none free,
+            // nothing is added.
             if (CountEmptySpace(location, stuffType) < count)
-                count = CountEmptySpace(location, stuffType); //если не хватает места, добавляем доступное
+                count = Mathf.Max(0, CountEmptySpace(location, stuffType)); //если не хватает места, добавляем доступное
 
             GlobalStuffStorage[location.ID][stuffType] += count;
         }

@@ -83,6 +83,20 @@ namespace Game.Tests.Links
         }
 
         [Fact]
+        public void A_store_past_its_limit_keeps_its_stock_when_a_demolished_construction_gives_back_its_cost()
+        {
+            // A save from a build whose reservations let the store run past its limit of 75.
+            var save = LinkSave.New();
+            save.GlobalStuffStorage[LinkSave.MASTER]["stuff.oakplank"] = 80;
+            save.Node("L", "lumberjack", 34, 124);
+            LinkSave.Load(save);
+            ClickNode(Node("L"));
+            GameBoot.Click(GameBoot.UI.GetWindowByType(WindowType.Inspector), "Demolish");
+            Assert.Equal(80, Stock("oakplank"));
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
         public void Maintenance_from_the_storage_in_radius_keeps_constructions_running()
         {
             var save = LinkSave.New();

@@ -72,8 +72,8 @@ namespace CALLENEX.Data
         }
 
         /// <summary>
-        /// CurrValue sums the signed changes within the current window; Delta holds the sum of the
-        /// last finished window and PrevValue the one before it.
+        /// CurrValue sums the signed changes within the current window; Delta and PrevValue hold the
+        /// sum of the last finished window.
         /// </summary>
         public class GlobalStuffStatValue
         {
@@ -500,11 +500,11 @@ namespace CALLENEX.Data
 
             _lastStatUpdateTime = Time.time;
 
-            // Rolls every key at once: Delta is the change since the last window, then the window
-            // starts again at zero.
+            // Rolls every key at once: Delta is the net change over the finished window, then the
+            // window starts again at zero.
             foreach (var pair in GlobalStuffStat)
             {
-                pair.Value.Delta = pair.Value.CurrValue - pair.Value.PrevValue;
+                pair.Value.Delta = pair.Value.CurrValue;
                 pair.Value.PrevValue = pair.Value.CurrValue;
                 pair.Value.CurrValue = 0;
             }

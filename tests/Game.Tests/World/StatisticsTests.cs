@@ -60,5 +60,33 @@ namespace Game.Tests.World
             Assert.Equal(StringHelper.ParseTimeHours((int)saved["SessionSpendTime"]), statistics.GetAsText(PLAY_TIME));
             Assert.Equal("", GameBoot.Errors);
         }
+
+        [Fact]
+        public void The_storage_shows_the_net_change_of_each_six_minute_window()
+        {
+            WorldGame.Load(_ => { });
+            try
+            {
+                // In half-second frames for 13 minutes: the level's sawmill brings a dozen planks in
+                // each window, the second one as the first.
+                EngineLoop.FrameTime = 0.5f;
+                Time.fixedDeltaTime = 0.5f;
+                EngineLoop.Step(1560);
+            }
+            finally
+            {
+                EngineLoop.FrameTime = 1f / 60f;
+            }
+
+            var storage = WorldGame.Node("Storage");
+            GameBoot.Open(WindowType.Inspector, () =>
+            {
+                storage.OnPointerDown(WorldGame.LeftClick);
+                storage.OnPointerUp(WorldGame.LeftClick);
+            });
+            var planks = GameBoot.UI.GetWindowByType(WindowType.Inspector).GetComponentsInChildren<UIStuffRow>().Single(i => i.SType.ID == "stuff.oakplank");
+            Assert.True(planks.GetComponentsInChildren<Transform>(true).Single(i => i.name == "Stat").gameObject.activeSelf);
+            Assert.Equal("", GameBoot.Errors);
+        }
     }
 }

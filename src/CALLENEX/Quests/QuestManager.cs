@@ -194,10 +194,13 @@ namespace CALLENEX.Quests
                     if (quest.Objectives.Any(i => CompareQuestEvents(i.TargetEvent, questEvent))) {
                         _collectedQuestEvents.Add(questEvent);
                         eventIsCollected = true;
-                        // Only ends the inner loop; the same event can be added once for each arc
-                        // that has a matching quest.
                         break;
                     }
+                }
+
+                // The event is kept once, however many arcs have a matching quest.
+                if (eventIsCollected) {
+                    break;
                 }
             }
 

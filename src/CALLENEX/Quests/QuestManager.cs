@@ -218,6 +218,12 @@ namespace CALLENEX.Quests
 
             // Iterates a copy because SwitchToNextQuest both removes and adds active quests.
             foreach (QuestDataSO quest in _activeQuests.ToList()) {
+                // A quest that a nested call, from a quest started below, has already completed is
+                // no longer active and is skipped.
+                if (!_activeQuests.Contains(quest)) {
+                    continue;
+                }
+
                 // In key-events-only mode every quest not flagged IsHardModeQuest finishes as soon
                 // as it is handled.
                 if(IsKeyEventsOnlyQuestMode && !quest.IsHardModeQuest) {

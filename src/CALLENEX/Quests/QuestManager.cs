@@ -32,7 +32,8 @@ namespace CALLENEX.Quests
             _achievementsManager = achievementsManager;
 
             foreach (QuestsArcDataSO questArc in DataManager.DataStorage.QuestArcs) {
-                if(questArc.UnlockWithQuest == null || (questArc.UnlockWithQuest != null && questArc.UnlockWithQuest.IsComplete)) {
+                // An arc that a quest completed above has already started is skipped.
+                if(!_activeQuests.Any(questArc.QuestsList.Contains) && (questArc.UnlockWithQuest == null || (questArc.UnlockWithQuest != null && questArc.UnlockWithQuest.IsComplete))) {
                     StartFirstAvailableQuest(questArc);
                 }
             }

@@ -51,14 +51,15 @@ namespace CALLENEX.SoundText
             }
             
             bool isActive = _activeSoundTexts.Contains(construction);
+            bool isWorking = construction.BaseNode.NodeState.State == NodeGeneratorStateType.Work && status == ProductionStatusType.Normal;
             // Play starts only on the change to working with default status. Any other status for
             // an active building removes it, and the loop ends after its current run.
-            if (construction.BaseNode.NodeState.State == NodeGeneratorStateType.Work && status == ProductionStatusType.Normal && !isActive)
+            if (isWorking && !isActive)
             {
                 _activeSoundTexts.Add(construction);
                 Play(construction);
             }
-            else if (isActive)
+            else if (isActive && !isWorking)
             {
                 _activeSoundTexts.Remove(construction);
             }

@@ -41,5 +41,21 @@ namespace Game.Tests.World
             Assert.False(EngineLoop.StepUntil(() => Shown() != null, 600));
             Assert.Equal("", GameBoot.Errors);
         }
+
+        [Fact]
+        public void A_construction_working_recipe_after_recipe_keeps_its_word_going()
+        {
+            WorldGame.Load(_ => { });
+            var lumberjack = WorldGame.Node("Lumberjack").Construction;
+            var manager = Object.FindObjectOfType<SoundTextManager>();
+            bool Shown() => manager.GetComponentsInChildren<SoundTextItem>().Any(i => i.Construction == lumberjack);
+            Assert.True(EngineLoop.StepUntil(Shown, 600));
+
+            // Each new recipe, every 4 s, reports the normal status again.
+            Assert.False(EngineLoop.StepUntil(() => !Shown(), 60 * 15));
+            Assert.Equal(ProductionStatusType.Normal, lumberjack.ProductionStatus);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
     }
 }

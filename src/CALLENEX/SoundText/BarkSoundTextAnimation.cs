@@ -14,6 +14,9 @@ namespace CALLENEX.SoundText
 		/// </summary>
 		public override QueueCommand GetSequence()
 		{
+			// Kept for this item: the next Init sets the shared asset's Label and construction.
+			var label = Label;
+			var construction = _baseConstruction;
 			AddRandomPosition();
 			AddRandomSwingRotation();
 			// Set after Init reset the scale to one, so the grow animation starts from 1.2.
@@ -22,7 +25,7 @@ namespace CALLENEX.SoundText
 			// Command
 			var queueCommand = new QueueCommand();
 			queueCommand.Add(new DelayCommand(UnityEngine.Random.Range(0f, 2.5f)));
-			queueCommand.Add(new CallbackCommand(PlaySFX));
+			queueCommand.Add(new CallbackCommand(() => PlaySFX(label)));
 
 			var parallelCommand = new ParallelCommand();
 			parallelCommand.Add(new TransformScaleCommand(Label.transform, Vector3.one * 2f, Lifetime, EaseType.BackOut));
@@ -34,7 +37,7 @@ namespace CALLENEX.SoundText
 			queueCommand.Add(parallelCommand);
 
 			// Callbacks
-			queueCommand.AddCompleteHandler(_ => OnComplete?.Invoke(_baseConstruction));
+			queueCommand.AddCompleteHandler(_ => OnComplete?.Invoke(construction));
 
 			return queueCommand;
 		}

@@ -8,8 +8,8 @@ using UnityEngine;
 namespace CALLENEX.SoundText
 {
 	/// <summary>
-	/// Base data asset for a label animation. Init must run before GetSequence or PlaySFX, because
-	/// both use Label.
+	/// Base data asset for a label animation, shared by every item that shows it. Init must run
+	/// before GetSequence, which keeps that item's Label and construction for its own sequence.
 	/// </summary>
 	public class BaseSoundTextAnimation : BaseDataSO
 	{
@@ -50,9 +50,9 @@ namespace CALLENEX.SoundText
 		/// </summary>
 		public virtual QueueCommand GetSequence() => null;
 
-		protected void PlaySFX()
+		protected void PlaySFX(TextMeshPro label)
 		{
-			AudioBridge.Play(_clip,Label.transform.position);
+			AudioBridge.Play(_clip,label.transform.position);
 		}
 		protected void AddRandomPosition()
 		{
@@ -77,15 +77,18 @@ namespace CALLENEX.SoundText
 		/// </summary>
 		public override QueueCommand GetSequence()
 		{
+			// Kept for this item: the next Init sets the shared asset's Label and construction.
+			var label = Label;
+			var construction = _baseConstruction;
 			// Command
 			var queueCommand = new QueueCommand();
 			queueCommand.Add(new DelayCommand(UnityEngine.Random.Range(0f, 1f)));
-			queueCommand.Add(new CallbackCommand(PlaySFX));
+			queueCommand.Add(new CallbackCommand(() => PlaySFX(label)));
 			queueCommand.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.5f));
 			queueCommand.Add(new UITextMeshProFadeCommand(Label, 0f, Lifetime * 0.5f));
 
 			// Callbacks
-			queueCommand.AddCompleteHandler(_ => OnComplete?.Invoke(_baseConstruction));
+			queueCommand.AddCompleteHandler(_ => OnComplete?.Invoke(construction));
 
 			return queueCommand;
 		}

@@ -13,12 +13,15 @@ namespace CALLENEX.SoundText
         /// </summary>
         public override QueueCommand GetSequence()
         {
+            // Kept for this item: the next Init sets the shared asset's Label and construction.
+            var label = Label;
+            var construction = _baseConstruction;
             Label.transform.localPosition = Vector3.left * 0.2f; // custom property
             QueueCommand queue = new QueueCommand();
             // The fixed 0.2 s delay comes before the sound, so the sound plays as the label starts
             // to appear.
             queue.Add(new DelayCommand(0.2f));
-            queue.Add(new CallbackCommand(PlaySFX));
+            queue.Add(new CallbackCommand(() => PlaySFX(label)));
             ParallelCommand parallel0 = new ParallelCommand();
             parallel0.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.5f));
             parallel0.Add(new TransformMoveCommand(Label.transform, Vector3.zero, true, Lifetime * 0.5f));
@@ -28,7 +31,7 @@ namespace CALLENEX.SoundText
             parallel1.Add(new TransformMoveCommand(Label.transform, Vector3.right * 0.2f, true, Lifetime * 0.5f));
             queue.Add(parallel1);
             queue.AddCompleteHandler(_ => {
-                OnComplete?.Invoke(_baseConstruction);
+                OnComplete?.Invoke(construction);
             });
 
             return queue;

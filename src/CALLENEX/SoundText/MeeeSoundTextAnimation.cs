@@ -13,18 +13,21 @@ namespace CALLENEX.SoundText
         /// </summary>
         public override QueueCommand GetSequence()
         {
+            // Kept for this item: the next Init sets the shared asset's Label and construction.
+            var label = Label;
+            var construction = _baseConstruction;
             AddRandomPosition();
             AddRandomSwingRotation();
 
             QueueCommand queue = new QueueCommand();
             queue.Add(new DelayCommand(Random.Range(1f, 3f)));
-            queue.Add(new CallbackCommand(PlaySFX));
+            queue.Add(new CallbackCommand(() => PlaySFX(label)));
             // The fade in and the fade out each take half of Lifetime, one after the other, with
             // no movement or scale change.
             queue.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.5f));
             queue.Add(new UITextMeshProFadeCommand(Label, 0f, Lifetime * 0.5f));
             queue.AddCompleteHandler(_ => {
-                OnComplete?.Invoke(_baseConstruction);
+                OnComplete?.Invoke(construction);
             });
 
             return queue;

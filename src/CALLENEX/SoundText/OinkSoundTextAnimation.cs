@@ -13,6 +13,9 @@ namespace CALLENEX.SoundText
         /// </summary>
         public override QueueCommand GetSequence()
         {
+            // Kept for this item: the next Init sets the shared asset's Label and construction.
+            var label = Label;
+            var construction = _baseConstruction;
             AddRandomPosition();
             AddRandomSwingRotation();
 
@@ -21,7 +24,7 @@ namespace CALLENEX.SoundText
             QueueCommand queue = new QueueCommand();
             // A random 0 to 1.5 s delay keeps labels on neighbouring buildings out of step.
             queue.Add(new DelayCommand(Random.Range(0f, 1.5f)));
-            queue.Add(new CallbackCommand(PlaySFX));
+            queue.Add(new CallbackCommand(() => PlaySFX(label)));
 
             ParallelCommand parallel0 = new ParallelCommand();
             parallel0.Add(new TransformScaleCommand(Label.transform, Vector3.one * 2, Lifetime, EaseType.EaseInOutExpo));
@@ -33,7 +36,7 @@ namespace CALLENEX.SoundText
 
             queue.Add(parallel0);
             queue.AddCompleteHandler(_ => {
-                OnComplete?.Invoke(_baseConstruction);
+                OnComplete?.Invoke(construction);
             });
 
             return queue;

@@ -13,6 +13,9 @@ namespace CALLENEX.SoundText
         /// </summary>
         public override QueueCommand GetSequence()
         {
+            // Kept for this item: the next Init sets the shared asset's Label and construction.
+            var label = Label;
+            var construction = _baseConstruction;
             AddRandomPosition();
             AddRandomSwingRotation();
 
@@ -21,7 +24,7 @@ namespace CALLENEX.SoundText
             Label.transform.localPosition += Vector3.left * 0.5f; // custom property
             QueueCommand sequence = new QueueCommand();
             sequence.Add(new DelayCommand(Random.Range(0f, 1.5f)));
-            sequence.Add(new CallbackCommand(PlaySFX));
+            sequence.Add(new CallbackCommand(() => PlaySFX(label)));
 
             // The durations are 0.15+0.1+0.2+0.1+0.2+0.1+0.15 = 1.0 of Lifetime, so keep their sum
             // at 1 if any step changes.
@@ -58,7 +61,7 @@ namespace CALLENEX.SoundText
             sequence.Add(parallelB);
 
             sequence.AddCompleteHandler(_ => {
-                OnComplete?.Invoke(_baseConstruction);
+                OnComplete?.Invoke(construction);
             });
 
             return sequence;

@@ -13,6 +13,9 @@ namespace CALLENEX.SoundText
         /// </summary>
         public override QueueCommand GetSequence()
         {
+            // Kept for this item: the next Init sets the shared asset's Label and construction.
+            var label = Label;
+            var construction = _baseConstruction;
             AddRandomPosition();
             AddRandomSwingRotation();
 
@@ -20,7 +23,7 @@ namespace CALLENEX.SoundText
 
             QueueCommand queue = new QueueCommand();
             queue.Add(new DelayCommand(Random.Range(0f, 1.5f)));
-            queue.Add(new CallbackCommand(PlaySFX));
+            queue.Add(new CallbackCommand(() => PlaySFX(label)));
 
             ParallelCommand parallel0 = new ParallelCommand();
             parallel0.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.1f, EaseType.EaseInOutSine));
@@ -34,7 +37,7 @@ namespace CALLENEX.SoundText
 
             queue.Add(parallel1);
             queue.AddCompleteHandler(_ => {
-                OnComplete?.Invoke(_baseConstruction);
+                OnComplete?.Invoke(construction);
             });
 
             return queue;

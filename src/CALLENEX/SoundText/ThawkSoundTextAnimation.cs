@@ -13,6 +13,9 @@ namespace CALLENEX.SoundText
         /// </summary>
         public override QueueCommand GetSequence()
         {
+            // Kept for this item: the next Init sets the shared asset's Label and construction.
+            var label = Label;
+            var construction = _baseConstruction;
             AddRandomPosition();
             AddRandomSwingRotation();
 
@@ -27,13 +30,13 @@ namespace CALLENEX.SoundText
             parallel0.Add(new TransformMoveCommand(Label.transform, Vector3.zero, true, Lifetime * 0.1f, EaseType.EaseOutBack));
             queue.Add(parallel0);
             
-            queue.Add(new CallbackCommand(PlaySFX));
+            queue.Add(new CallbackCommand(() => PlaySFX(label)));
             // Holding for 25% of Lifetime before the 60% fade out makes the whole sequence, after
             // the random delay, last 1.0 Lifetime.
             queue.Add(new DelayCommand(Lifetime * 0.25f, false));
             queue.Add(new UITextMeshProFadeCommand(Label, 0f, Lifetime * 0.6f, EaseType.EaseOutCubic));
             queue.AddCompleteHandler(_ => {
-                OnComplete?.Invoke(_baseConstruction);
+                OnComplete?.Invoke(construction);
             });
 
             return queue;

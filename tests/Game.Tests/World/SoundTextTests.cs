@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using CALLENEX.Audio;
 using CALLENEX.SoundText;
 using CALLENEX.UI;
 using Game.Tests.Boot;
@@ -57,5 +59,25 @@ namespace Game.Tests.World
             Assert.Equal("", GameBoot.Errors);
         }
 
+        [Fact]
+        public void Two_constructions_starting_together_with_the_same_word_each_sound_it_where_it_shows()
+        {
+            var sounds = new List<Vector3>();
+            WorldGame.Load(save =>
+            {
+                save.Nodes.Add(WorldGame.NodeSave("Lumberjack_2", "construction.lumberjack", 66, 150));
+                Resources.Load<AudioBridge>("Data/AudioBridge").OnClipNeedPlayWithPos += (_, at) => sounds.Add(at);
+            });
+            var manager = Object.FindObjectOfType<SoundTextManager>();
+
+            // Both lumberjacks start their next recipe in the same frame: a word each, of the same asset.
+            Assert.True(EngineLoop.StepUntil(() => manager.GetComponentsInChildren<SoundTextItem>().Length == 2, 600));
+            var items = manager.GetComponentsInChildren<SoundTextItem>();
+            Assert.NotSame(items[0].Construction, items[1].Construction);
+            Assert.Same(items[0].AnimationCommand, items[1].AnimationCommand);
+            Assert.True(EngineLoop.StepUntil(() => sounds.Count == 2, 60));
+            Assert.All(items, item => Assert.Contains(sounds, at => Vector2.Distance(at, item.transform.position) < 0.01f));
+            Assert.Equal("", GameBoot.Errors);
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace CALLENEX.Services
 {
     public class UnityAnalyticsService : BaseService, IAnalyticsService
     {
-        public void Init()
+        public async void Init()
         {
             if (IsInitialized)
             {
@@ -20,7 +20,8 @@ namespace CALLENEX.Services
 
             try
             {
-                UnityServices.InitializeAsync();
+                // Data collection can start only once the services are initialized.
+                await UnityServices.InitializeAsync();
                 AnalyticsService.Instance.StartDataCollection();
 
                 IsInitialized = true;

@@ -44,6 +44,7 @@ namespace Game.Tests.Meta
             typeof(AnalyticsService).GetProperty(nameof(analytics.IsCollecting)).SetValue(analytics, false);
             typeof(AnalyticsService).GetProperty(nameof(analytics.IsDeletionRequested)).SetValue(analytics, false);
             analytics.Events.Clear();
+            typeof(Unity.Services.Core.UnityServices).GetProperty(nameof(Unity.Services.Core.UnityServices.State)).SetValue(null, Unity.Services.Core.ServicesInitializationState.Uninitialized);
             typeof(BacktraceClient).GetProperty(nameof(BacktraceClient.Instance)).SetValue(null, null);
             SteamUserStats.UnlockedAchievements.Clear();
         }

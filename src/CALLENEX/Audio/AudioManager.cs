@@ -150,8 +150,7 @@ namespace CALLENEX.Audio
             source.clip = clip;
             source.pitch = Random.Range(0.9f, 1.1f);
             source.Play();
-            // Each source goes back to the pool after its clip length, not when playback actually
-            // stops.
+            // Each source goes back to the pool after its clip has played at its pitch.
             StartCoroutine(OnPlayCompleted(source, () => { _sfxPool.Release(source); }));
         }
 
@@ -163,9 +162,8 @@ namespace CALLENEX.Audio
                 yield break;
             }
 
-            // Realtime wait: pitch changes and timeScale do not change the wait, so the release
-            // time can differ from when playback ends.
-            yield return new WaitForSecondsRealtime(audioSource.clip.length);
+            // Realtime wait for the clip played at its pitch: a pitch below one plays it longer.
+            yield return new WaitForSecondsRealtime(audioSource.clip.length / audioSource.pitch);
 
             callback.Invoke();
         }

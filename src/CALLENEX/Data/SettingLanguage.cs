@@ -21,7 +21,7 @@ namespace CALLENEX.Data
             if (languages.Contains(systemLanguage) == false)
                 return 0;
 
-            return languages.FindIndex(i => i.Contains(systemLanguage));
+            return languages.IndexOf(systemLanguage);
         }
     }
 }

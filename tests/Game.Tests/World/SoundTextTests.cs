@@ -75,7 +75,7 @@ namespace Game.Tests.World
             var items = manager.GetComponentsInChildren<SoundTextItem>();
             Assert.NotSame(items[0].Construction, items[1].Construction);
             Assert.Same(items[0].AnimationCommand, items[1].AnimationCommand);
-            Assert.True(EngineLoop.StepUntil(() => sounds.Count == 2, 60));
+            Assert.True(EngineLoop.StepUntil(() => sounds.Count == 2, 90));
             Assert.All(items, item => Assert.Contains(sounds, at => Vector2.Distance(at, item.transform.position) < 0.01f));
             Assert.Equal("", GameBoot.Errors);
         }

@@ -118,7 +118,7 @@ namespace CALLENEX.Graph
                 return;
             }
 
-            DataManager.GraphData.DescStuff(DataManager.GraphData.CurrentLocation, _buildCost);
+            DataManager.GraphData.DescStuff(_link.Location, _buildCost);
             IsPaidOff = true;
         }
 
@@ -138,7 +138,7 @@ namespace CALLENEX.Graph
                 return;
             }
 
-            DataManager.GraphData.IncStuff(DataManager.GraphData.CurrentLocation, _buildCost);
+            DataManager.GraphData.IncStuff(_link.Location, _buildCost);
             IsPaidOff = false;
         }
 

@@ -22,7 +22,7 @@ namespace CALLENEX.Graph
         /// <summary>
         /// A link that is already paid always counts as enough, whatever the current stock.
         /// </summary>
-        private bool IsPaidEnough => IsPaidOff || DataManager.GraphData.IsGlobalStuffEnough(DataManager.GraphData.CurrentLocation, _buildCost);
+        private bool IsPaidEnough => IsPaidOff || DataManager.GraphData.IsGlobalStuffEnough(_link.Location, _buildCost);
 
         private const float MAX_RADIUS = 1;
 
@@ -48,7 +48,7 @@ namespace CALLENEX.Graph
                 return;
             }
 
-            if (!IsPaidOff && DataManager.GraphData.IsGlobalStuffEnough(DataManager.GraphData.CurrentLocation, _buildCost))
+            if (!IsPaidOff && DataManager.GraphData.IsGlobalStuffEnough(_link.Location, _buildCost))
             {
                 SpendCost();
             }

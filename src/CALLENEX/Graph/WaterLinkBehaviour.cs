@@ -17,7 +17,7 @@ namespace CALLENEX.Graph
         /// <summary>
         /// A link off the water is always usable without paying.
         /// </summary>
-        private bool IsPaidEnough => !_isOverlapWater || IsPaidOff || DataManager.GraphData.IsGlobalStuffEnough(DataManager.GraphData.CurrentLocation, _buildCost);
+        private bool IsPaidEnough => !_isOverlapWater || IsPaidOff || DataManager.GraphData.IsGlobalStuffEnough(_link.Location, _buildCost);
 
         public WaterLinkBehaviour(BaseLink link, Dreamteck.Splines.SplineComputer computer, string waterRZConfigID)
             : base(link, computer, LinkBehaviourType.Water)
@@ -44,7 +44,7 @@ namespace CALLENEX.Graph
                 return;
             }
 
-            if (!IsPaidOff && DataManager.GraphData.IsGlobalStuffEnough(DataManager.GraphData.CurrentLocation, _buildCost))
+            if (!IsPaidOff && DataManager.GraphData.IsGlobalStuffEnough(_link.Location, _buildCost))
             {
                 SpendCost();
             }

@@ -111,6 +111,11 @@ namespace Game.Tests.Links
             save.Links.Last().BehaviourType = LinkBehaviourType.Train;
             LinkSave.Load(save);
             Assert.Equal(2, Stock("train"));
+            // Train stock reaching the mountains pays that link from the mountains' store.
+            var mountains = DataManager.GraphData.GlobalStuffStorage[Node("MA").Construction.Location.ID];
+            DataManager.GraphData.IncStuff(Node("MA").Construction.Location, DataManager.GetConfig<StuffType>("stuff.train"));
+            Assert.Equal(0, mountains[DataManager.GetConfig<StuffType>("stuff.train")]);
+            Assert.Equal(2, Stock("train"));
 
             ClickTab(GameBoot.UI.GetPanelByType(PanelType.QuickBuildPanel), "term.link.train");
             Drag(Node("A").Pin(PinType.Out), Node("S").Pin(PinType.In));

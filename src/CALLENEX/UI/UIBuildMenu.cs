@@ -111,9 +111,8 @@ namespace CALLENEX.UI
             _uiSliderTabs.Init(new List<BaseDataSO>(DataManager.GetAvailableTiersInLocation(_graphData.CurrentLocation)), latestTier);
 
             // On a first visit to this location nothing is remembered, so the first usable button
-            // is selected. This assumes at least one button passed the filter, otherwise indexing
-            // throws.
-            if (latestTier == null)
+            // is selected, when one passed the filter.
+            if (latestTier == null && _chainButtons.Count > 0)
             {
                 OnBuildMenuChainButtonClick(_chainButtons[0]);
             }

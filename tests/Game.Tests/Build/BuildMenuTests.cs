@@ -93,6 +93,20 @@ namespace Game.Tests.Build
             Assert.Equal("", GameBoot.Errors);
         }
 
+        [Fact]
+        public void A_first_look_at_the_build_menu_where_nothing_is_unlocked_yet_opens_it_with_no_chain()
+        {
+            Player.NewGame();
+            Player.Config<LocationData>("location.mountains.mission.01").Constructions.Add(Player.Config<ConstructionData>("construction.forester"));
+            var titleBar = GameBoot.UI.GetPanelByType(PanelType.TitleBar);
+            GameBoot.Click(titleBar, "Compass");
+            Progress.Play.Switch(() => titleBar.GetComponentsInChildren<UILocationTitleBarShortcutButton>()[1].GetComponent<Button>().onClick.Invoke());
+
+            GameBoot.Open(WindowType.BuildMenu, () => Player.Input.OnOpenBuildMenu());
+            Assert.Empty(GameBoot.Window<UIBuildMenu>(WindowType.BuildMenu).GetComponentsInChildren<UIBuildMenuChainButton>());
+            Assert.Equal("", GameBoot.Errors);
+        }
+
         private static UIBuildMenuButton[] SchemaButtons(UIBuildMenu menu) =>
             menu.GetComponentsInChildren<UIBuildMenuButton>().Where(i => Player.Child(i, "Visual").activeSelf).ToArray();
     }

@@ -62,7 +62,7 @@ namespace CALLENEX.UI
             // consumer.
             var arrowPairs = new List<(ConstructionData startPoint, ConstructionData endPoint)>();
 
-            var tree = GenerateConstructionsTree(chainResultConfig, default);
+            var tree = GenerateConstructionsTree(chainResultConfig, default, treeDepth - 1);
 
             // Levels of the flat list are depths in the tree, each level is a list of groups, and
             // each group holds buildings that supply the same input stuff. Level 0 holds only the
@@ -175,13 +175,14 @@ namespace CALLENEX.UI
         }
 
         /// <summary>
-        /// Recurses through input pins with no depth limit and no visited set, so a cycle of
-        /// buildings that feed each other would never end. Pins of the Any type are ignored. Only
-        /// non-gameplay buildings available at the current location count.
+        /// Recurses through input pins for the given number of levels below this node, the levels
+        /// the diagram shows, so buildings that feed each other end there too. Pins of the Any
+        /// type are ignored. Only non-gameplay buildings available at the current location count.
         /// </summary>
         private ConstructionTree GenerateConstructionsTree(
             ConstructionData constructionConfig,
-            StuffType outStuffType)
+            StuffType outStuffType,
+            int depth)
         {
             var node = new ConstructionTree()
             {
@@ -190,7 +191,7 @@ namespace CALLENEX.UI
             };
 
             var pinsIn = constructionConfig.PinsIn
-                .Where(i => i.StuffType != DataManager.StuffTypes.Any);
+                .Where(i => depth > 0 && i.StuffType != DataManager.StuffTypes.Any);
 
             foreach (var pinIn in pinsIn)
             {
@@ -202,7 +203,7 @@ namespace CALLENEX.UI
 
                 foreach (var child in constructions)
                 {
-                    var c = GenerateConstructionsTree(child, pinIn.StuffType);
+                    var c = GenerateConstructionsTree(child, pinIn.StuffType, depth - 1);
 
                     // A building that supplies several input pins is kept only once under the same
                     // parent, tagged with the first stuff type found for it.

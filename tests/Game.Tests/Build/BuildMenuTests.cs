@@ -107,6 +107,20 @@ namespace Game.Tests.Build
             Assert.Equal("", GameBoot.Errors);
         }
 
+        [Fact]
+        public void A_chain_whose_buildings_feed_each_other_is_drawn_to_the_chain_s_depth()
+        {
+            Player.NewGame();
+            var menu = GameBoot.Window<UIBuildMenu>(WindowType.BuildMenu);
+            Player.Config<ConstructionData>("construction.lumberjack").PinsIn.Add(new PinConfig(PinType.In, Player.Config<StuffType>("stuff.oakplank"), 5));
+
+            GameBoot.Open(WindowType.BuildMenu, () => Player.Input.OnOpenBuildMenu());
+            GameBoot.Click(menu, "construction.sawmill");
+            EngineLoop.Step();
+            Assert.Equal(new[] { "construction.sawmill", "construction.lumberjack", "construction.sawmill" }, SchemaButtons(menu).Select(i => i.CurrentConstruction.ID));
+            Assert.Equal("", GameBoot.Errors);
+        }
+
         private static UIBuildMenuButton[] SchemaButtons(UIBuildMenu menu) =>
             menu.GetComponentsInChildren<UIBuildMenuButton>().Where(i => Player.Child(i, "Visual").activeSelf).ToArray();
     }

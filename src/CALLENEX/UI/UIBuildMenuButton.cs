@@ -48,8 +48,8 @@ namespace CALLENEX.UI
 		private List<UIBuildMenuButtonSwitcherButton> _switcherButtons;
 
 		/// <summary>
-		/// Returns null and hides the button when there is no construction. The first entry is the
-		/// initial selection.
+		/// Returns null and hides the button when there is no construction. The first entry left
+		/// once research-locked variants are dropped is the initial selection.
 		/// </summary>
 		public UIBuildMenuButton Init(UIBuildMenu uiBuildMenu, List<ConstructionData> constructionsList)
 		{
@@ -81,6 +81,9 @@ namespace CALLENEX.UI
 						_constructions.Remove(construction);
 					}
 				}
+
+				// The selection moves to the first variant left, unless none is.
+				CurrentConstruction = _constructions.FirstOrDefault() ?? CurrentConstruction;
 			}
 
 			// One unlocked variant left means no choice, so the list is emptied and no switcher

@@ -103,8 +103,8 @@ namespace CALLENEX.UI
         private void OnQuestComplete(QuestDataSO quest)
         {
             UpdateLocationsList();
-            // Hides at once rather than through SetPanelStatus, so _isShown keeps its old value.
-            _anim.Hide(true);
+            // Hides at once, and the compass's next click expands the list again.
+            SetPanelStatus(false, true);
         }
 
         private void OnCurrentLocationChange(LocationData location)

@@ -112,8 +112,8 @@ public class UIRecipeInspectorWidget : UIBaseInspectorWidget
         foreach (var recipeRow in _recipesRows)
         {
             // A recipe is hidden if any input or output uses a stuff type whose pin is locked.
-            if (recipeRow.Recipe.In.Any(i => lockedStuffs.Contains(i.Stuff) ||
-                recipeRow.Recipe.Out.Any(x => lockedStuffs.Contains(x.Stuff))))
+            if (recipeRow.Recipe.In.Any(i => lockedStuffs.Contains(i.Stuff)) ||
+                recipeRow.Recipe.Out.Any(x => lockedStuffs.Contains(x.Stuff)))
             {
                 recipeRow.gameObject.SetActive(false);
             }

@@ -90,11 +90,8 @@ public class UIManager : MonoBehaviour, IMPTService
         if (windowParams == null)
             windowParams = new UIBaseWindowParams();
 
-        // The pause is applied before the queue is checked, so it also happens when the open
-        // request is later dropped.
-        if (windowParams.IsGameNeedPause)
-            _gameRuntime.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
-
+        // The pause is applied only where the open request is taken, so a request that closes
+        // the current window again or is dropped leaves the speed alone.
         // An empty queue means no transition is running, so the request is executed at once.
         if (commandsList.Count == 0)
         {
@@ -104,8 +101,8 @@ public class UIManager : MonoBehaviour, IMPTService
             }
             else if (_currentWindow == window && windowType != WindowType.Inspector)
             {
-                _openCloseQueue.Add(new UICloseWindowCommand(window));
-                _openCloseQueue.Execute();
+                // Closed as CloseWindow does, which gives back the speed the window paused.
+                CloseWindow(window);
                 return;
             }
             else
@@ -113,10 +110,14 @@ public class UIManager : MonoBehaviour, IMPTService
                 _openCloseQueue.Add(new UICloseWindowCommand(_currentWindow));
                 _openCloseQueue.Add(new UIOpenWindowCommand(window, windowParams, windowEvents));
             }
+            if (windowParams.IsGameNeedPause)
+                _gameRuntime.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
             _openCloseQueue.Execute();
         }
         else if(!commandsList.Any(i => i is UIOpenWindowCommand))
         {
+            if (windowParams.IsGameNeedPause)
+                _gameRuntime.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
             _openCloseQueue.Add(new UIOpenWindowCommand(window, windowParams, windowEvents));
         }
     }
@@ -143,13 +144,12 @@ public class UIManager : MonoBehaviour, IMPTService
         if (window == null)
             return;
 
-        // The speed is restored before the closing check, so a window that forbids closing still
-        // gives back the previous game speed.
-        if (window.WindowParams.IsGameNeedPause)
-            _gameRuntime.SetGameSpeed(_gameRuntime.PreviousGameSpeed);
-
+        // A window that forbids closing stays open and keeps the game paused.
         if (window.WindowParams.IsDisabledClosing)
             return;
+
+        if (window.WindowParams.IsGameNeedPause)
+            _gameRuntime.SetGameSpeed(_gameRuntime.PreviousGameSpeed);
 
         // A running transition is cut short so the close does not wait behind it.
         if (_openCloseQueue.GetCommandsList().Count > 0)

@@ -1,6 +1,7 @@
 using CALLENEX.UI;
 using Game.Tests.Boot;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static Game.Tests.Progress.Play;
 
@@ -50,6 +51,23 @@ namespace Game.Tests.Progress
             Assert.Equal(0f, Speed());
             GameBoot.Click(GameBoot.UI.GetWindowByType(WindowType.PauseMenu), "Resume");
             Assert.Equal(3f, Speed(), 3);
+
+            // A second click on Pause closes the menu again and gives back 3x too.
+            GameBoot.Open(WindowType.PauseMenu, () => GameBoot.Click(Panel(PanelType.FunctionButtonsPanel), "Pause"));
+            GameBoot.Click(Panel(PanelType.FunctionButtonsPanel), "Pause");
+            Assert.Equal(3f, Speed(), 3);
+
+            // Pause clicked while the inspector closes for the build menu is dropped, and its pause with it.
+            var node = DataManager.GraphData.GetNodeByEntityID("Mountains_19d8a996-7f02-4e37-9015-95c0e086990d");
+            GameBoot.Open(WindowType.Inspector, () => node.OnPointerUp(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }));
+            GameBoot.Open(WindowType.BuildMenu, () =>
+            {
+                Input.OnOpenBuildMenu();
+                GameBoot.Click(Panel(PanelType.FunctionButtonsPanel), "Pause");
+            });
+            Assert.Equal(3f, Speed(), 3);
+            Input.OnEscDown();
+            EngineLoop.Step(30);
             Assert.False(GameBoot.UI.HasOpenedWindow);
             Assert.Equal("", GameBoot.Errors);
         }

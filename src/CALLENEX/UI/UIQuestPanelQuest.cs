@@ -82,6 +82,9 @@ namespace CALLENEX.UI
         public void Init(QuestsArcDataSO questsArc)
         {
             _questsArc = questsArc;
+            // A tracker reused for a new game starts with no quest shown or queued.
+            _activeQuest = null;
+            _questsQueue.Clear();
 
             gameObject.name = _questsArc.ID;
             // Stays hidden until the arc starts a quest, even after Init.
@@ -117,7 +120,10 @@ namespace CALLENEX.UI
                 gameObject.SetActive(true);
             }
 
-            ShowQuestPanel();
+            if (_activeQuest == null || _activeQuest == quest || _activeQuest.IsComplete)
+            {
+                ShowQuestPanel();
+            }
         }
 
         private void OnQuestUpdated(QuestDataSO quest)
@@ -126,13 +132,13 @@ namespace CALLENEX.UI
             // dequeued.
             if (_activeQuest != quest) return;
 
-            for (int i = 0; i < quest.Objectives.Count; i++)
+            // Hidden objectives get no view, so the views line up with the visible objectives.
+            var objectives = quest.Objectives.Where(i => i.TargetEvent.EventType != QuestEventType.HiddenObjective).ToList();
+            for (int i = 0; i < objectives.Count; i++)
             {
-                // Hidden objectives get no view, so matching indices are assumed to line up only
-                // while no hidden objective comes before a visible one.
                 if (_questPanelObjectives.Count > i)
                 {
-                    _questPanelObjectives[i].UpdateObjective(quest.Objectives[i]);
+                    _questPanelObjectives[i].UpdateObjective(objectives[i]);
                 }
             }
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CALLENEX.Graph;
@@ -111,6 +112,17 @@ namespace Game.Tests.Progress
             GameBoot.Click(tracker, "Mini");
             Assert.Equal("1/1 0/2", Counts("quest.main.02"));
             Assert.False(Button(tracker, "Mini").gameObject.activeSelf);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void A_hidden_objective_listed_first_leaves_each_shown_count_to_its_own_objective()
+        {
+            NewGame();
+            Quest("quest.main.02").Objectives.Insert(0, new QuestObjectivesData { TargetEvent = new QuestEvent(QuestEventType.HiddenObjective, new List<string>()), TargetAmount = 0 });
+            OpenBuildMenu();
+            Send(QuestEventType.Collect, Location, Config<StuffType>("stuff.oakplank"));
+            Assert.Equal("0/1 1/2", Counts("quest.main.02"));
             Assert.Equal("", GameBoot.Errors);
         }
 

@@ -19,8 +19,9 @@ namespace CALLENEX.UI
         protected override void OnEnable()
         {
             // The slider is set before the listener is added, so loading the stored value does not
-            // write it back.
+            // write it back; the cached value starts from it too, for a release without a drag.
             _valueSlider.value = Setting.Value;
+            _value = Setting.Value;
             _valueSlider.onValueChanged.AddListener(OnValueChange);
             
             base.OnEnable();

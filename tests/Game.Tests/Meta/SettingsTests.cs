@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Game.Tests.Meta
 {
@@ -69,6 +70,20 @@ namespace Game.Tests.Meta
             GameBoot.ToMainMenu();
 
             AssertApplied();
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void A_slider_that_writes_on_release_keeps_the_stored_value_when_released_without_a_drag()
+        {
+            GameBoot.Start();
+            GameBoot.ToMainMenu();
+            var row = Meta.Row<UISliderSettingRow>("MasterVolume");
+            typeof(UISliderSettingRow).GetField("_isOnPointerUp", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(row, true);
+
+            Meta.OpenSettings(WindowType.MainMenu);
+            row.OnSliderPointerUp();
+            Assert.Equal(10, row.Setting.Value);
             Assert.Equal("", GameBoot.Errors);
         }
 

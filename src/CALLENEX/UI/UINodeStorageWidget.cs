@@ -105,6 +105,9 @@ namespace CALLENEX.UI
                 {
                     if (model.Key == DataManager.StuffTypes.Any)
                     {
+                        // Given its own stuff type, a reused row keeps none of an earlier one's,
+                        // so count updates of that stuff do not find this hidden row.
+                        view.Init(model.Key, model.Value);
                         view.gameObject.SetActive(false);
                         return;
                     }
@@ -169,7 +172,11 @@ namespace CALLENEX.UI
 
                     if (_baseConstruction.Config.ConstructionBehaviourGroup == ConstructionBehaviourGroupType.Pillar)
                     {
-                        element.gameObject.SetActive(x.NewValue != 0);
+                        // A nonzero count shows only a row that setup would show: not the 'any' row,
+                        // not one of a locked pin, and none past the row cap.
+                        var pin = pinConfigs.Find(i => i.StuffType == x.Key) ?? pinConfigs[0];
+                        element.gameObject.SetActive(x.NewValue != 0 && x.Key != DataManager.StuffTypes.Any && pin.IsUnlocked
+                            && (element.gameObject.activeSelf || GetVisibleElementsCount(stuffList) < MAX_VISIBLE_STUFFS));
                     }
                     element.UpdateCount(x.NewValue);
                 })

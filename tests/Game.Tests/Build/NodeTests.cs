@@ -2,6 +2,7 @@ using System.Linq;
 using CALLENEX.UI;
 using Dreamteck.Splines;
 using Game.Tests.Boot;
+using Game.Tests.Links;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
@@ -68,6 +69,27 @@ namespace Game.Tests.Build
             Assert.Contains("TopButtonsWidget", Widgets(inspector));
             Assert.Equal("Terms/term.gotomission", Player.Child(inspector, "TopButtonsWidget").GetComponentInChildren<Localize>().Term);
             Assert.False(Player.Child(inspector, "Demolish").activeSelf);
+            Assert.Equal("", GameBoot.Errors);
+        }
+
+        [Fact]
+        public void A_pillar_inspected_after_another_construction_shows_each_stuff_once_with_its_live_count()
+        {
+            var save = LinkSave.New();
+            save.Node("S", "storage", 30, 140);
+            save.Node("M", "sawmill", 22, 140);
+            save.Node("P", "pillar", 26, 134).OutcomeStorage = new() { ["stuff.oakplank"] = 3 };
+            save.Link("P", "S", "oakplank");
+            LinkSave.Load(save);
+            var stock = Player.Child(Player.Child(GameBoot.Window<UIInspector>(WindowType.Inspector), "NodeStorageWidget").transform, "Out");
+            var pillar = Player.Node("P").Construction;
+            var plank = Player.Config<StuffType>("stuff.oakplank");
+
+            Inspect(Player.Node("M"));
+            Inspect(pillar.BaseNode);
+            Assert.True(EngineLoop.StepUntil(() => pillar.OutcomeStorage[plank] == 1, 60 * 10));
+            Assert.Equal(new[] { "1/5" }, stock.GetComponentsInChildren<UIStuffRow>().Where(i => i.SType == plank)
+                .Select(i => Player.Child(i, "Count").GetComponent<TextMeshProUGUI>().text));
             Assert.Equal("", GameBoot.Errors);
         }
 

@@ -75,8 +75,9 @@ namespace Game.Tests.World
             var items = manager.GetComponentsInChildren<SoundTextItem>();
             Assert.NotSame(items[0].Construction, items[1].Construction);
             Assert.Same(items[0].AnimationCommand, items[1].AnimationCommand);
-            Assert.True(EngineLoop.StepUntil(() => sounds.Count == 2, 90));
-            Assert.All(items, item => Assert.Contains(sounds, at => Vector2.Distance(at, item.transform.position) < 0.01f));
+            // Other constructions sound their words too, so each of these two is looked for where it shows.
+            var spots = items.Select(i => (Vector2)i.transform.position).ToArray();
+            Assert.True(EngineLoop.StepUntil(() => spots.All(spot => sounds.Any(at => Vector2.Distance(at, spot) < 0.01f)), 90));
             Assert.Equal("", GameBoot.Errors);
         }
     }

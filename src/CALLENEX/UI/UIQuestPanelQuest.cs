@@ -133,7 +133,7 @@ namespace CALLENEX.UI
             if (_activeQuest != quest) return;
 
             // Hidden objectives get no view, so the views line up with the visible objectives.
-            var objectives = quest.Objectives.Where(i => i.TargetEvent.EventType != QuestEventType.HiddenObjective).ToList();
+            var objectives = VisibleObjectives(quest).ToList();
             for (int i = 0; i < objectives.Count; i++)
             {
                 if (_questPanelObjectives.Count > i)
@@ -168,6 +168,9 @@ namespace CALLENEX.UI
 
         #endregion
 
+        private static IEnumerable<QuestObjectivesData> VisibleObjectives(QuestDataSO quest) =>
+            quest.Objectives.Where(i => i.TargetEvent.EventType != QuestEventType.HiddenObjective);
+
         private void ShowQuestPanel()
         {
             if (_questsQueue.Count == 0) return;
@@ -185,7 +188,7 @@ namespace CALLENEX.UI
             List<BaseObjectiveEntity> objectivesEntities = _graphData.GetObjectivesObjectsByQuest(_activeQuest);
 
             _questPanelObjectives = CollectionInstantiate
-            .Update(_questObjectivesContainer, _activeQuest.Objectives.Where(i => i.TargetEvent.EventType != QuestEventType.HiddenObjective), delegate (UIQuestPanelQuestObjective view, QuestObjectivesData model)
+            .Update(_questObjectivesContainer, VisibleObjectives(_activeQuest), delegate (UIQuestPanelQuestObjective view, QuestObjectivesData model)
             {
                 view.Init(model, GetObjectiveTarget(model, objectivesEntities));
             }).ToList();

@@ -182,8 +182,8 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
         // The pick is weighted: one renovation entry against RenovationAmount-1 copies of the
         // non-renovation set (one copy when the amount is 1). With amount 3 and two mining
         // recipes, renovation gets a 1 in 5 chance.
-        List<ProductionRecipe> k = new List<ProductionRecipe>();
-        k.Add(renovationRecipe);
+        List<ProductionRecipe> weightedRecipes = new List<ProductionRecipe>();
+        weightedRecipes.Add(renovationRecipe);
         
         List<ProductionRecipe> notRenovationRecipes = productionRecipes.FindAll(i => !i.IsRenovation);
         if (notRenovationRecipes.Count == 0)
@@ -199,10 +199,10 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
         
         for (int j = 0; j < renovationAmount; j++)
         {
-            k.AddRange(notRenovationRecipes);    
+            weightedRecipes.AddRange(notRenovationRecipes);    
         }
 
-        return k[Random.Range(0, k.Count)];
+        return weightedRecipes[Random.Range(0, weightedRecipes.Count)];
     }
 
     public override void UpdateEfficiency()

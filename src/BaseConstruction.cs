@@ -356,7 +356,7 @@ public class BaseConstruction : MonoBehaviour
             return recipe;
         }
 
-        int randomRecipeIndex = -1;
+        int nextRecipeIndex = -1;
         int latestIndex = Config.Recipes.IndexOf(_latestRollRecipe);
 
         List<int> recipeIndexes = productionRecipes.Select(recipe => Config.Recipes.IndexOf(recipe)).ToList();
@@ -366,22 +366,22 @@ public class BaseConstruction : MonoBehaviour
         // above, so index 0 is picked.
         if (foundIndexes.Count == 0)
         {
-            randomRecipeIndex = recipeIndexes.First();
+            nextRecipeIndex = recipeIndexes.First();
         }
 
         // When every ready recipe lies above the last one, the nearest is taken. For example,
         // after index 0 with 1 and 2 ready, index 1 wins over 2.
         if (foundIndexes.Count == recipeIndexes.Count)
         {
-            randomRecipeIndex = recipeIndexes.First();
+            nextRecipeIndex = recipeIndexes.First();
         }
 
-        if (randomRecipeIndex == -1)
+        if (nextRecipeIndex == -1)
         {
-            randomRecipeIndex = recipeIndexes.Find(i => i > latestIndex);
+            nextRecipeIndex = recipeIndexes.Find(i => i > latestIndex);
         }
 
-        _latestRollRecipe = Config.Recipes[randomRecipeIndex];
+        _latestRollRecipe = Config.Recipes[nextRecipeIndex];
 
         return _latestRollRecipe;
     }

@@ -513,21 +513,21 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
     }
 
     /// <summary>
-    /// isLoadFromSave defaults to true on purpose for the interactive path: corner statuses are
-    /// refreshed only then; ApplySave passes false because storage may not be restored yet.
+    /// isInteractive is true for a connection made by dragging: corner statuses are refreshed
+    /// only then; ApplySave passes false because storage may not be restored yet.
     /// </summary>
-    private void Connect(BasePin spawnPin, BasePin targetPin, bool isLoadFromSave = true)
+    private void Connect(BasePin spawnPin, BasePin targetPin, bool isInteractive = true)
     {
         _spawnedPin = null;
         Pins.Add(spawnPin);
         Pins.Add(targetPin);
         // Needs both pins added first, since InPin and OutPin are found by type in Pins.
         _isAnyAnyLink = InPin.Config.StuffType == DataManager.StuffTypes.Any && OutPin.Config.StuffType == DataManager.StuffTypes.Any;
-        targetPin.SetLinkToPin(this, isLoadFromSave);
-        spawnPin.SetLinkToPin(this, isLoadFromSave);
+        targetPin.SetLinkToPin(this, isInteractive);
+        spawnPin.SetLinkToPin(this, isInteractive);
         InPin.BaseNode.OnMouseUpEvt += OnParentNodeDragComplete;
         OutPin.BaseNode.OnMouseUpEvt += OnParentNodeDragComplete;
-        if (isLoadFromSave)
+        if (isInteractive)
         {
             View.SetCornerStatus(PinType.Out, OutPin.HasStorageSpace(LinkStuffType));
             View.SetCornerStatus(PinType.In, InPin.HasStorageSpace(LinkStuffType));

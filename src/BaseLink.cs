@@ -378,7 +378,7 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         _behaviour.SetPointPosition((PinType)(1 - (int)_dragPointType), pin.transform.position); // Привяжем начальную точку к текущему пину
         _behaviour.SetPointPosition(_dragPointType, InputManager.MouseWorldPosition, true);  // На противоположной ставим к указателю мыши.
         View.SetCornerStatus(pin.Config.PinType, pin.HasStorageSpace(pin.Config.StuffType)); // Заполнение сфер.
-        PinType pinType = pin.Config.PinType == global::PinType.In ? global::PinType.Out : global::PinType.In;
+        PinType pinType = pin.Config.PinType == PinType.In ? PinType.Out : PinType.In;
         View.SetCornerStatus(pinType, true);
         View.SetDragSpritePosition(CurrentDragPosition);
         View.SetDragSpriteActive(true, _dragPointType == PinType.Out);
@@ -422,7 +422,7 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         SplinePoint lastPoint = points[^1];
         float leftToMousedist = Vector2.Distance(InputManager.MouseWorldPosition, firstPoint.position);
         float rightToMouseDist = Vector2.Distance(InputManager.MouseWorldPosition, lastPoint.position);
-        return leftToMousedist < rightToMouseDist ? global::PinType.Out : global::PinType.In;
+        return leftToMousedist < rightToMouseDist ? PinType.Out : PinType.In;
     }
     
     #endregion

@@ -21,7 +21,7 @@ public class InitAnalyticsManagersCommand : BaseCommand
     protected override void ExecInternal()
     {
         // Runs only with the build flag set and SharingData equal to 0.
-        if (EnvConfig.HasPP("CALLENEX_ANALYTICS_ENABLE") && DataManager.Settings.SharingData.Value == 0)
+        if (EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP) && DataManager.Settings.SharingData.Value == 0)
         {
             _analyticsManager.Init();
             _crashHandlerManager.Init(_backtraceConfig);

@@ -29,6 +29,6 @@ public class InitGraphManagerCommand : BaseCommand
     protected override void ExecInternal()
     {
         // The save-schema callback is invoked here, at execute time, not at construction.
-        MBSingletonDD<GameManager>.Instance().StartCoroutine(GraphManager.Instance().Init(_loadFromSaveParams, _uiManager, _achievementsManager, _analyticsManager, _cameraManager, _saveSchemaCallback.Invoke(), this.NotifyComplete));
+        MBSingletonDD<GameManager>.Instance().StartCoroutine(GraphManager.Instance().Init(_loadFromSaveParams, _uiManager, _achievementsManager, _analyticsManager, _cameraManager, _saveSchemaCallback.Invoke(), NotifyComplete));
     }
 }

@@ -113,7 +113,7 @@ public class FunctionButtonsPanel : UIBasePanel
         var isResearchAvailable = isAvailableResearchesExist && _unlockResearchQuest.IsComplete;
 
         _researchButton.interactable = isResearchAvailable;
-        _researchButtonImage.color = isResearchAvailable != false ? ColorHelper.DarkMainUIColor : ColorHelper.DisabledHudUIColor;
+        _researchButtonImage.color = isResearchAvailable ? ColorHelper.DarkMainUIColor : ColorHelper.DisabledHudUIColor;
     }
 
     #endregion

@@ -122,8 +122,7 @@ public class CameraManager : MonoBehaviour, IMPTService
 
     public void SetCameraPosition(Vector3 position, bool isDirectMove = true, bool calcDistance = false)
     {
-        // Non-short-circuit &, but both operands are plain bools, so the result is the same as &&.
-        if (_isNeedCalcMoveDistance & calcDistance)
+        if (_isNeedCalcMoveDistance && calcDistance)
         {
             // Distance is counted in screen units: world distance divided by pixels per unit.
             // Direct moves need 6 in total, indirect drag moves 0.75.
@@ -228,7 +227,7 @@ public class CameraManager : MonoBehaviour, IMPTService
     private float ClampCameraSize(float targetSize)
     {
         var screenAspect = MainCamera.aspect;
-        var locationAspect = (float)_cachedCurrentLocationSizeX / (float)_cachedCurrentLocationSizeY;
+        var locationAspect = (float)_cachedCurrentLocationSizeX / _cachedCurrentLocationSizeY;
 
         // The largest size that still fits the location is chosen on the tighter axis. With a
         // 40×20 area and a 16:9 screen, height binds, giving max 10.

@@ -222,7 +222,7 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
         // either; the denominator is kept at one or more and that gives 0, not NaN.
         int totalEfficiency = Mathf.CeilToInt(_inRadiusTiles.Count(i => i.IsEfficiency) * EFFICIENCY_AREA_THRESHOLD);
         
-        _efficiency = TokyoEasings.Ease(Mathf.Clamp01((float)totalAvailable / (float)Mathf.Max(totalEfficiency, 1)));
+        _efficiency = TokyoEasings.Ease(Mathf.Clamp01((float)totalAvailable / Mathf.Max(totalEfficiency, 1)));
 
         BaseNode.View.SetEfficiency(_efficiency);
     }

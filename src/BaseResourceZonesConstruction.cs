@@ -368,7 +368,7 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
         int targetTileCount = Mathf.FloorToInt(Config.InfluenceDiameter);
         int currentTiles = Mathf.Clamp(_inRadiusTiles.Count(i => i.HasTile && !i.IsUnreachable), 0, targetTileCount);
         
-        _efficiency = (float) currentTiles / (float) targetTileCount;
+        _efficiency = (float) currentTiles / targetTileCount;
         BaseNode.View.SetEfficiency(_efficiency);
     }
 }

@@ -293,7 +293,7 @@ public class BaseNode : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         
         GraphManager.LockChanges(true);
         
-        var _startMovePosition = transform.position;
+        var startMovePosition = transform.position;
         
         // Any earlier snap-back is stopped first, so two lerps never drive the node at once.
         _backToLastEmptyPositionLerp?.Stop();
@@ -302,7 +302,7 @@ public class BaseNode : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         {
             // Each step goes through UpdateNodePosition, so bounds, links, overlap and efficiency
             // stay in step during the animation.
-            UpdateNodePosition(Vector2.Lerp(_startMovePosition,_startDragPosition,lrp.Value));
+            UpdateNodePosition(Vector2.Lerp(startMovePosition,_startDragPosition,lrp.Value));
             View.SetWorkOverlapState(IsOverlap);
         };
         _backToLastEmptyPositionLerp.OnLerpEnd += (lrp) =>

@@ -24,8 +24,6 @@ public class BaseResourceZone : BaseGraphEntity
     [SerializeField] private Tilemap _levelOneTilemap;
     [SerializeField] private Tilemap _levelTwoTilemap;
 
-    private Vector3Int _checkNeighborsPos;
-
     public ResourceZoneDataSO Config => _config;
     public Tilemap Tilemap => _tilemap;
     

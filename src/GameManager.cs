@@ -99,12 +99,12 @@ public class GameManager : MBSingletonDD<GameManager>
 		qCommand.Add(new SetInputBlockCommand(true));
 		qCommand.Add(new TokyoFadeCommand(new FadeConfig(1f, 1f, 0.15f) {FaderColor = ColorHelper.GridBackgroundColor}));
 		{
-			QueueCommand q2 = new QueueCommand();
-			q2.Add(new ShowLogoScreenCommand(_uiManager, true));
-			q2.Add(new DelayCommand(0.5f, false));
-			q2.Add(new ShowLogoScreenCommand(_uiManager, false));
-			q2.Add(new DelayCommand(0.5f, false));
-			qCommand.Add(q2);
+			QueueCommand logoQueue = new QueueCommand();
+			logoQueue.Add(new ShowLogoScreenCommand(_uiManager, true));
+			logoQueue.Add(new DelayCommand(0.5f, false));
+			logoQueue.Add(new ShowLogoScreenCommand(_uiManager, false));
+			logoQueue.Add(new DelayCommand(0.5f, false));
+			qCommand.Add(logoQueue);
 		}
 		// Data must be loaded before the game scene and the graph manager start, since graph
 		// entities register with the graph data as soon as they wake.

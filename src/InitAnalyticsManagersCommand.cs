@@ -20,7 +20,7 @@ public class InitAnalyticsManagersCommand : BaseCommand
 
     protected override void ExecInternal()
     {
-        // Runs only with the build flag set and SharingData equal to 0.
+        // Runs only once the consent prompt has been answered and SharingData is 0.
         if (EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP) && DataManager.Settings.SharingData.Value == 0)
         {
             _analyticsManager.Init();

@@ -24,8 +24,8 @@ public static class SaveManager {
     private const string SAVENAME_POSTFIX = ".sav";
 
     private static int CurrentSaveSlot {
-        get => EnvConfig.GetPPInt("CALLENEX_CURRENT_SAVE_SLOT");
-        set => EnvConfig.SetPPInt("CALLENEX_CURRENT_SAVE_SLOT", value);
+        get => EnvConfig.GetPPInt(EnvConfig.CURRENT_SAVE_SLOT);
+        set => EnvConfig.SetPPInt(EnvConfig.CURRENT_SAVE_SLOT, value);
     }
     
     private static string LegacyQuickSavePath => Path.Combine(Application.persistentDataPath, LEGACY_QUICKSAVE_NAME);

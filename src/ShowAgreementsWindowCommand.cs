@@ -23,7 +23,7 @@ public class ShowAgreementsWindowCommand : BaseCommand
     {
         // The flag stores that consent was already asked, not the answer itself. The answer lives
         // in the SharingData setting.
-        if (EnvConfig.HasPP("CALLENEX_ANALYTICS_ENABLE"))
+        if (EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP))
         {
             NotifyComplete();
             return;
@@ -37,7 +37,7 @@ public class ShowAgreementsWindowCommand : BaseCommand
         // Declining stores 1, which SettingsManager treats as the opt-out value.
         DataManager.Settings.SharingData.Value = isAccepted ? 0 : 1;
         
-        EnvConfig.SetPPBool("CALLENEX_ANALYTICS_ENABLE", true);
+        EnvConfig.SetPPBool(EnvConfig.ENABLE_ANALYTICS_PP, true);
         NotifyComplete();
     }
 

@@ -266,9 +266,9 @@ public static class SaveManager {
         var questsObject = saveObject["Quests"];
         questsSaveSchema = questsObject.ToObject<QuestsSaveSchema>();
             
-        var locaitonObject = saveObject["System"];
-        var locaitonSaveSchema = locaitonObject.ToObject<SystemSaveSchema>();
-        mapSeed = locaitonSaveSchema.MapSeed;
+        var systemObject = saveObject["System"];
+        var systemSaveSchema = systemObject.ToObject<SystemSaveSchema>();
+        mapSeed = systemSaveSchema.MapSeed;
     }
     
     private static LevelSaveSchema BuildLevelSaveObject() {

@@ -29,7 +29,7 @@ public class SwitchToMissionZoneCommand : BaseCommand
         // reports no move.
         if (currentLocation != newLocation)
         {
-            questSystem.SendEvent(QuestEventType.UI, (BaseDataSO)DataManager.QuestUIEventTypes.MoveToMissionClick, newLocation);
+            questSystem.SendEvent(QuestEventType.UI, DataManager.QuestUIEventTypes.MoveToMissionClick, newLocation);
         }
 
         MBSingleton<GraphManager>.Instance().SetCurrentLocation(newLocation);

@@ -28,7 +28,7 @@ public class NodeStencilHandler : MonoBehaviour
     /// Shared pool of stencil IDs 3 to 252, so each visible node masks its status icons in its own
     /// stencil layer.
     /// </summary>
-    private static readonly List<int> _stencilIndexCount = Enumerable.Range(3, 250).ToList();
+    private static readonly List<int> _freeStencilIndices = Enumerable.Range(3, 250).ToList();
 
     private bool _isEnableEfficiencyHandle;
     private int _currentStencilIndex;
@@ -44,12 +44,12 @@ public class NodeStencilHandler : MonoBehaviour
     /// </summary>
     private void OnBecameVisible()
     {
-        if (_stencilIndexCount.Count == 0)
+        if (_freeStencilIndices.Count == 0)
         {
             return;
         }
 
-        _currentStencilIndex = _stencilIndexCount.First();
+        _currentStencilIndex = _freeStencilIndices.First();
         _productionStatusMaskRenderer.material.SetInt("_StencilID", _currentStencilIndex);
 
         _noResourcesProductionStatus.material.SetInt("_StencilID", _currentStencilIndex);
@@ -67,7 +67,7 @@ public class NodeStencilHandler : MonoBehaviour
             _efficiencyText.material.SetFloat("_Stencil", _currentStencilIndex);
         }
 
-        _stencilIndexCount.Remove(_currentStencilIndex);
+        _freeStencilIndices.Remove(_currentStencilIndex);
     }
 
     private void OnBecameInvisible()
@@ -75,7 +75,7 @@ public class NodeStencilHandler : MonoBehaviour
         // Zero means no ID is held; the pool never hands out 0, so nothing is returned for it.
         if(_currentStencilIndex != 0)
         {
-            _stencilIndexCount.Add(_currentStencilIndex);
+            _freeStencilIndices.Add(_currentStencilIndex);
             _currentStencilIndex = 0;
         }
     }

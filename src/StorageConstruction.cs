@@ -108,20 +108,20 @@ public class StorageConstruction : BaseRadiusedConstruction
     /// </summary>
     private List<(BaseLink link, StuffType stuff)> AvailableStorageOutTransferLinks(StuffType stuff)
     {
-        var _availableTransferLinks = new List<(BaseLink link, StuffType stuff)>();
+        var availableTransferLinks = new List<(BaseLink link, StuffType stuff)>();
 
         var storageConstructions =
             DataManager.GraphData.GetConstructionByType<StorageConstruction>().FindAll(i => i.Location == Location);
 
         foreach (var storageConstruction in storageConstructions)
         {
-            _availableTransferLinks.AddRange(storageConstruction.AvailableOutTransferLinks(stuff));
+            availableTransferLinks.AddRange(storageConstruction.AvailableOutTransferLinks(stuff));
         }
 
         // Any entries are dropped here because a unit must leave as a concrete stuff type.
-        _availableTransferLinks.RemoveAll(i => i.stuff == DataManager.StuffTypes.Any);
+        availableTransferLinks.RemoveAll(i => i.stuff == DataManager.StuffTypes.Any);
 
-        return _availableTransferLinks;
+        return availableTransferLinks;
     }
 
     /// <summary>

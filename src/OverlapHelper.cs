@@ -46,16 +46,15 @@ public static class OverlapHelper
     public static bool OverlapSplineResourceZones(SampleCollection sampleCollection, List<Vector3Int> tilesCandidates, ref List<Vector3Int> overlappedTiles)
     {
         bool overlap = false;
-        foreach (Vector3Int tiles in tilesCandidates)
+        foreach (Vector3Int tile in tilesCandidates)
         {
-            foreach (SplineSample poses in sampleCollection.samples)
+            foreach (SplineSample pose in sampleCollection.samples)
             {
-                SplineSample pose = poses;
-                if (pose.position.x > tiles.x && pose.position.x <= tiles.x + 1
-                                              && pose.position.y > tiles.y &&
-                                              pose.position.y <= tiles.y + 1)
+                if (pose.position.x > tile.x && pose.position.x <= tile.x + 1
+                                              && pose.position.y > tile.y &&
+                                              pose.position.y <= tile.y + 1)
                 {
-                    overlappedTiles.Add(tiles);
+                    overlappedTiles.Add(tile);
                     overlap = true;
                 }
             }

@@ -307,8 +307,7 @@ public class NodeView : MonoBehaviour
         SetColors(_headerRenderers, config.HeaderColor, true);
 
         var productionTipStatusColor = config.BodyColor;
-        // The tip alpha reuses TIP_VERTICAL_OFFSET, so the status icons get alpha 0.25.
-        productionTipStatusColor.a = TIP_VERTICAL_OFFSET;
+        productionTipStatusColor.a = 0.25f;
         _noMaintenanceProductionStatus.color = productionTipStatusColor;
         _noResourcesProductionStatus.color = productionTipStatusColor;
         _pauseProductionStatus.color = productionTipStatusColor;
@@ -539,11 +538,10 @@ public class NodeView : MonoBehaviour
         // stopped.
         var currentY = _efficiencyObject.transform.localPosition.y;
         var targetY = isShow ? 0.5f : 0f;
-        // The lerp's first argument is passed as 0.25 normally and 0 for instant; its exact
-        // meaning is set by TokyoLerp.
-        var startValue = isInstant ? 0f : TIP_VERTICAL_OFFSET;
+        // An instant change runs the lerp with zero duration, so it lands on the next frame.
+        var duration = isInstant ? 0f : 0.25f;
 
-        _efficiencyLerp = new TokyoLerp(startValue, EaseType.EaseOutExpo, autostart: true);
+        _efficiencyLerp = new TokyoLerp(duration, EaseType.EaseOutExpo, autostart: true);
         _efficiencyLerp.OnLerpUpdate += LerpHandle;
 
         void LerpHandle(TokyoLerp lrp)

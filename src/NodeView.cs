@@ -319,9 +319,8 @@ public class NodeView : MonoBehaviour
     {
         foreach (var renderer in renderers)
         {
-            var newColor = renderer.color;
             // Assigning the whole colour replaces alpha too, unless isSaveAlpha restores it.
-            newColor = color;
+            var newColor = color;
 
             if (isSaveAlpha)
             {

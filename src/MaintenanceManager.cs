@@ -27,7 +27,7 @@ public class MaintenanceManager : IMPTService
 
     public MaintenanceManager(GraphManager graphManager)
     {
-        this._graphManager = graphManager;
+        _graphManager = graphManager;
 
         // Subscribes only to locations that exist at construction time.
         foreach (var location in DataManager.DataStorage.Locations)

@@ -58,7 +58,7 @@ public class QuestsSaveSchema : BaseGraphSaveSchema
 	public List<string> CompletedArcs = new List<string>();
 
 	/// <summary>
-	/// Saved with the rest of the quest progress; the shown code does not read it.
+	/// The quest mode of the save; loading restores it and the save slot preview shows it.
 	/// </summary>
 	public bool IsKeyEventsOnlyQuestMode;
 }

@@ -215,22 +215,22 @@ namespace CALLENEX.Input
 				return;
 			}
 
-			if (position.y >= (Screen.height - 5f)) {
+			if (position.y >= (Screen.height - SCREEN_EDGE_BORDER_THICKNESS)) {
 
 				_cameraMouseMoveVector += Vector2.up;
 			}
 
-			if (position.y <= 5f) {
+			if (position.y <= SCREEN_EDGE_BORDER_THICKNESS) {
 
 				_cameraMouseMoveVector += Vector2.down;
 			}
 
-			if (position.x <= 5f) {
+			if (position.x <= SCREEN_EDGE_BORDER_THICKNESS) {
 
 				_cameraMouseMoveVector += Vector2.left;
 			}
 
-			if (position.x >= (Screen.width - 5f)) {
+			if (position.x >= (Screen.width - SCREEN_EDGE_BORDER_THICKNESS)) {
 
 				_cameraMouseMoveVector += Vector2.right;
 			}

@@ -130,7 +130,7 @@ namespace CALLENEX.Input
 		/// The z of the result is always 0, so ScreenToWorldPoint maps onto the camera's near
 		/// plane.
 		/// </summary>
-		public static Vector3 MouseScreenPosition => ((Vector2)Mouse.current.position.ReadValue());
+		public static Vector3 MouseScreenPosition => Mouse.current.position.ReadValue();
 
 		private bool IsShowConstructionMenuAvailable => _dragDistance.magnitude < BUILD_MENU_INPUT_THRESHOLD;
 

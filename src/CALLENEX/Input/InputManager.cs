@@ -544,9 +544,9 @@ namespace CALLENEX.Input
 			var sign = Mathf.Sign(delta);
 			// The step depends only on the sign and on frame time, not on scroll magnitude. For
 			// example, 100 × 0.016 changes the orthographic size by 1.6 per event.
-			var val = sign * Time.unscaledDeltaTime * speed;
+			var step = sign * Time.unscaledDeltaTime * speed;
 
-			_cameraManager.SetOrthographicSize(_cameraManager.MainCamera.orthographicSize - val);
+			_cameraManager.SetOrthographicSize(_cameraManager.MainCamera.orthographicSize - step);
 		}
 
 		// API methods.

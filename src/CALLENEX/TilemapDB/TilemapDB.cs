@@ -42,9 +42,9 @@ namespace CALLENEX.TilemapDB
 			var offset = rzIDx * _unionBoundsSizeX * _unionBoundsSizeY;
 			idx -= offset;
 
-			var mod = idx / _unionBoundsSizeX;
+			var row = idx / _unionBoundsSizeX;
 			var nextX = idx % _unionBoundsSizeX + _unionBoundsMinX;
-			var nextY = mod + _unionBoundsMinY;
+			var nextY = row + _unionBoundsMinY;
 
 			return (nextX, nextY);
 		}
@@ -53,9 +53,9 @@ namespace CALLENEX.TilemapDB
 			var offset = rzIDx * unionBounds.size.x * unionBounds.size.y;
 			idx -= offset;
 
-			var mod = idx / unionBounds.size.x;
+			var row = idx / unionBounds.size.x;
 			var nextX = idx % unionBounds.size.x + unionBounds.xMin;
-			var nextY = mod + unionBounds.yMin;
+			var nextY = row + unionBounds.yMin;
 
 			return (nextX, nextY);
 		}

@@ -247,7 +247,7 @@ namespace CALLENEX.TilemapDB
 
 					var idx = (i - minY) * sizeX + (j - minX);
 					// Check only with main tag.
-					result[idx] = this.HasTile(rzIDx, j, i) ? (byte)1 : (byte)0;
+					result[idx] = HasTile(rzIDx, j, i) ? (byte)1 : (byte)0;
 				}
 			}
 
@@ -312,11 +312,11 @@ namespace CALLENEX.TilemapDB
 
 			var bytes = File.ReadAllBytes(filePath);
 
-			var decompressedMap = this.Decompress(bytes);
+			var decompressedMap = Decompress(bytes);
 
 			// Replaces the whole map, including its array length, so the zone count follows the
 			// file.
-			this._map = SerializationUtility.DeserializeValue<TilemapDBMap>(decompressedMap, DataFormat.Binary);
+			_map = SerializationUtility.DeserializeValue<TilemapDBMap>(decompressedMap, DataFormat.Binary);
 			HasLoaded = true;
 		}
 		public void Load(string mapID)
@@ -326,9 +326,9 @@ namespace CALLENEX.TilemapDB
 
 				var bytes = File.ReadAllBytes(filePath);
 
-				var decompressedMap = this.Decompress(bytes);
+				var decompressedMap = Decompress(bytes);
 
-				this._map = SerializationUtility.DeserializeValue<TilemapDBMap>(decompressedMap, DataFormat.Binary);
+				_map = SerializationUtility.DeserializeValue<TilemapDBMap>(decompressedMap, DataFormat.Binary);
 				HasLoaded = true;
 			} catch (Exception e) {
 

@@ -45,7 +45,7 @@ namespace CALLENEX.Graph
         {
         }
 
-        public virtual void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> x)
+        public virtual void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> stuffChange)
         {
         }
 

@@ -34,16 +34,16 @@ namespace CALLENEX.Graph
             _computer.sampleRate = 100;
         }
 
-        public override void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> x)
+        public override void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> stuffChange)
         {
             // Assumes a build cost exists; _buildCost being null would throw here.
-            if (x.Key != _buildCost.Stuff)
+            if (stuffChange.Key != _buildCost.Stuff)
             {
                 return;
             }
 
             // Only increases in stock can newly cover the cost, so decreases are ignored.
-            if (x.NewValue <= x.OldValue)
+            if (stuffChange.NewValue <= stuffChange.OldValue)
             {
                 return;
             }

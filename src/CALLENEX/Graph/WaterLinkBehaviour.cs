@@ -26,14 +26,14 @@ namespace CALLENEX.Graph
             IsPaidOff = false;
         }
 
-        public override void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> x)
+        public override void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> stuffChange)
         {
-            if (x.Key != _buildCost.Stuff)
+            if (stuffChange.Key != _buildCost.Stuff)
             {
                 return;
             }
 
-            if (x.NewValue <= x.OldValue)
+            if (stuffChange.NewValue <= stuffChange.OldValue)
             {
                 return;
             }

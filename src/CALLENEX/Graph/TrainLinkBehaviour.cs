@@ -117,10 +117,10 @@ namespace CALLENEX.Graph
 
             // UpdateIntermediatePoints indexes points 0 to 9, so the spline must always hold
             // exactly ten points.
-            SplinePoint[] a = new SplinePoint[10];
-            Array.Fill(a, firstPoint);
+            SplinePoint[] points = new SplinePoint[10];
+            Array.Fill(points, firstPoint);
 
-            _computer.SetPoints(a);
+            _computer.SetPoints(points);
         }
 
         public override void SetPointPosition(PinType pinType, Vector3 pos, bool isCheckOverlap = true)

@@ -253,11 +253,11 @@ namespace CALLENEX.Graph
                 // shared tangent to avoid a kink.
                 if (points[6].position.x - points[3].position.x > -3)
                 {
-                    var hibridTan = (points[3].tangent + points[6].tangent2) / 2;
+                    var hybridTan = (points[3].tangent + points[6].tangent2) / 2;
                     var dirTan = (points[6].tangent - points[3].tangent2).normalized * .15f;
 
-                    SetPoint(ref points[4], hibridTan - dirTan, dirTan);
-                    SetPoint(ref points[5], hibridTan + dirTan, dirTan);
+                    SetPoint(ref points[4], hybridTan - dirTan, dirTan);
+                    SetPoint(ref points[5], hybridTan + dirTan, dirTan);
                 }
             }
             else

@@ -102,9 +102,9 @@ namespace CALLENEX.Graph
             {
                 // Relies on OverlappedTiles holding an entry for the water zone ID whenever the
                 // water flag is set.
-                foreach (var v in _link.OverlappedTiles[_waterRZConfigID])
+                foreach (var tile in _link.OverlappedTiles[_waterRZConfigID])
                 {
-                    if (OverlapHelper.OverlapTileWithPoint(v.x, v.y, followerPosition.x, followerPosition.y))
+                    if (OverlapHelper.OverlapTileWithPoint(tile.x, tile.y, followerPosition.x, followerPosition.y))
                     {
                         _link.Follower.SetWaterStatus(true);
                         return;

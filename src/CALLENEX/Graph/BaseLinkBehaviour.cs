@@ -97,11 +97,11 @@ namespace CALLENEX.Graph
         /// </summary>
         public CostElement GetCost()
         {
-            foreach (var b in DataManager.DataStorage.LinkBuildCost)
+            foreach (var linkBuildCost in DataManager.DataStorage.LinkBuildCost)
             {
-                if (b.BehaviourType == _behaviourType)
+                if (linkBuildCost.BehaviourType == _behaviourType)
                 {
-                    return b.Cost;
+                    return linkBuildCost.Cost;
                 }
             }
 

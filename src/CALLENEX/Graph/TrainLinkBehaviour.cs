@@ -34,16 +34,16 @@ namespace CALLENEX.Graph
             _computer.sampleRate = 100;
         }
 
-        public override void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> x)
+        public override void OnGlobalStuffStorage(DictionaryReplaceEvent<StuffType, int> stuffChange)
         {
             // Assumes a build cost exists; _buildCost being null would throw here.
-            if (x.Key != _buildCost.Stuff)
+            if (stuffChange.Key != _buildCost.Stuff)
             {
                 return;
             }
 
             // Only increases in stock can newly cover the cost, so decreases are ignored.
-            if (x.NewValue <= x.OldValue)
+            if (stuffChange.NewValue <= stuffChange.OldValue)
             {
                 return;
             }
@@ -117,10 +117,10 @@ namespace CALLENEX.Graph
 
             // UpdateIntermediatePoints indexes points 0 to 9, so the spline must always hold
             // exactly ten points.
-            SplinePoint[] a = new SplinePoint[10];
-            Array.Fill(a, firstPoint);
+            SplinePoint[] points = new SplinePoint[10];
+            Array.Fill(points, firstPoint);
 
-            _computer.SetPoints(a);
+            _computer.SetPoints(points);
         }
 
         public override void SetPointPosition(PinType pinType, Vector3 pos, bool isCheckOverlap = true)
@@ -253,11 +253,11 @@ namespace CALLENEX.Graph
                 // shared tangent to avoid a kink.
                 if (points[6].position.x - points[3].position.x > -3)
                 {
-                    var hibridTan = (points[3].tangent + points[6].tangent2) / 2;
+                    var hybridTan = (points[3].tangent + points[6].tangent2) / 2;
                     var dirTan = (points[6].tangent - points[3].tangent2).normalized * .15f;
 
-                    SetPoint(ref points[4], hibridTan - dirTan, dirTan);
-                    SetPoint(ref points[5], hibridTan + dirTan, dirTan);
+                    SetPoint(ref points[4], hybridTan - dirTan, dirTan);
+                    SetPoint(ref points[5], hybridTan + dirTan, dirTan);
                 }
             }
             else

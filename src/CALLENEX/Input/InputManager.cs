@@ -130,7 +130,7 @@ namespace CALLENEX.Input
 		/// The z of the result is always 0, so ScreenToWorldPoint maps onto the camera's near
 		/// plane.
 		/// </summary>
-		public static Vector3 MouseScreenPosition => ((Vector2)Mouse.current.position.ReadValue());
+		public static Vector3 MouseScreenPosition => Mouse.current.position.ReadValue();
 
 		private bool IsShowConstructionMenuAvailable => _dragDistance.magnitude < BUILD_MENU_INPUT_THRESHOLD;
 
@@ -215,22 +215,22 @@ namespace CALLENEX.Input
 				return;
 			}
 
-			if (position.y >= (Screen.height - 5f)) {
+			if (position.y >= (Screen.height - SCREEN_EDGE_BORDER_THICKNESS)) {
 
 				_cameraMouseMoveVector += Vector2.up;
 			}
 
-			if (position.y <= 5f) {
+			if (position.y <= SCREEN_EDGE_BORDER_THICKNESS) {
 
 				_cameraMouseMoveVector += Vector2.down;
 			}
 
-			if (position.x <= 5f) {
+			if (position.x <= SCREEN_EDGE_BORDER_THICKNESS) {
 
 				_cameraMouseMoveVector += Vector2.left;
 			}
 
-			if (position.x >= (Screen.width - 5f)) {
+			if (position.x >= (Screen.width - SCREEN_EDGE_BORDER_THICKNESS)) {
 
 				_cameraMouseMoveVector += Vector2.right;
 			}
@@ -544,9 +544,9 @@ namespace CALLENEX.Input
 			var sign = Mathf.Sign(delta);
 			// The step depends only on the sign and on frame time, not on scroll magnitude. For
 			// example, 100 × 0.016 changes the orthographic size by 1.6 per event.
-			var val = sign * Time.unscaledDeltaTime * speed;
+			var step = sign * Time.unscaledDeltaTime * speed;
 
-			_cameraManager.SetOrthographicSize(_cameraManager.MainCamera.orthographicSize - val);
+			_cameraManager.SetOrthographicSize(_cameraManager.MainCamera.orthographicSize - step);
 		}
 
 		// API methods.

@@ -283,24 +283,24 @@ namespace CALLENEX.Quests
         /// <summary>
         /// First-priority method to check of events collecting. A lot of events types can be uitable for a quest type. This function should determine is this target event matches the quest.
         /// </summary>
-        private bool CompareQuestEvents(QuestEvent qe1, QuestEvent qe2) {
-            if (qe1.EventType != qe2.EventType) {
+        private bool CompareQuestEvents(QuestEvent targetEvent, QuestEvent questEvent) {
+            if (targetEvent.EventType != questEvent.EventType) {
                 return false;
             }
 
-            if (qe1.EventID.Where(i => string.IsNullOrWhiteSpace(i) == false).Except(qe2.EventID).ToList().Count != 0) {
+            if (targetEvent.EventID.Where(i => string.IsNullOrWhiteSpace(i) == false).Except(questEvent.EventID).ToList().Count != 0) {
                 return false;
             }
 
-            if (qe1.Location != qe2.Location)
+            if (targetEvent.Location != questEvent.Location)
             {
-                if (!(qe1.Location == null && qe2.Location == null))
+                if (!(targetEvent.Location == null && questEvent.Location == null))
                 {
-                    if ((qe1.Location != null && qe2.Location == null))
+                    if ((targetEvent.Location != null && questEvent.Location == null))
                     {
                         return true;
                     }
-                    return (qe1.Location == null && qe2.Location != null);
+                    return (targetEvent.Location == null && questEvent.Location != null);
                 }
             }
             return true;

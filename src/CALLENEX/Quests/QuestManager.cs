@@ -163,16 +163,16 @@ namespace CALLENEX.Quests
         /// Method to push quest event in stack
         /// </summary>
         /// <param name="questEventType">type of quest event</param>
-        /// <param name="eventType">quest event data</param>
+        /// <param name="eventData">quest event data</param>
         /// <param name="location">optional. Location where event happened</param>
-        public void SendEvent(QuestEventType questEventType, BaseDataSO eventType, LocationData location = null) {
+        public void SendEvent(QuestEventType questEventType, BaseDataSO eventData, LocationData location = null) {
             // Events are dropped while nothing is active, and hidden objectives never receive
             // events.
             if (_activeQuests.Count == 0 || questEventType == QuestEventType.HiddenObjective) {
                 return;
             }
 
-            QuestEvent newQuestEvent = new QuestEvent(questEventType, new List<BaseDataSO> { eventType }, location);
+            QuestEvent newQuestEvent = new QuestEvent(questEventType, new List<BaseDataSO> { eventData }, location);
             InternalSendEvent(newQuestEvent);
         }
 

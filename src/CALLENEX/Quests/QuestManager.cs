@@ -259,12 +259,12 @@ namespace CALLENEX.Quests
                 _needToSave = true;
             }
 
-            List<QuestEvent> currentQE = _collectedQuestEvents.FindAll(i => CompareQuestEvents(questObjective.TargetEvent, i));
-            if (currentQE.Count == 0) {
+            List<QuestEvent> matchingEvents = _collectedQuestEvents.FindAll(i => CompareQuestEvents(questObjective.TargetEvent, i));
+            if (matchingEvents.Count == 0) {
                 return;
             }
 
-            foreach(QuestEvent e in currentQE)
+            foreach(QuestEvent e in matchingEvents)
             {
                 _collectedQuestEvents.Remove(e);
 
@@ -426,9 +426,9 @@ namespace CALLENEX.Quests
             }
 
             // Collected events that no restored incomplete quest can use are dropped.
-            foreach (QuestEvent collectedEvents in _collectedQuestEvents.ToList()) {
-                if (!activeQuestsRestoredEvents.Any(i => CompareQuestEvents(i, collectedEvents))) {
-                    _collectedQuestEvents.Remove(collectedEvents);
+            foreach (QuestEvent collectedEvent in _collectedQuestEvents.ToList()) {
+                if (!activeQuestsRestoredEvents.Any(i => CompareQuestEvents(i, collectedEvent))) {
+                    _collectedQuestEvents.Remove(collectedEvent);
                 }
             }
         }

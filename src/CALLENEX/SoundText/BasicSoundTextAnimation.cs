@@ -57,7 +57,7 @@ namespace CALLENEX.SoundText
 		protected void AddRandomPosition()
 		{
 			// Adds an offset of up to 0.1 units from the position set in Init.
-			Label.transform.localPosition += (Vector3)UnityEngine.Random.insideUnitCircle * 0.1f; ;
+			Label.transform.localPosition += (Vector3)UnityEngine.Random.insideUnitCircle * 0.1f;
 		}
 		protected void AddRandomSwingRotation()
 		{

@@ -19,7 +19,7 @@ namespace CALLENEX.SoundText
         public BaseSoundTextAnimation AnimationCommand { get; private set; }
         public BaseConstruction Construction { get; private set; }
 
-        public void Init(BaseSoundTextAnimation baseSoundTextAnimation, BaseConstruction baseConstruction, Action<SoundTextItem> OnSequenceCompleted = null)
+        public void Init(BaseSoundTextAnimation baseSoundTextAnimation, BaseConstruction baseConstruction, Action<SoundTextItem> onSequenceCompleted = null)
         {
             AnimationCommand = baseSoundTextAnimation;
             Construction = baseConstruction;
@@ -51,7 +51,7 @@ namespace CALLENEX.SoundText
                 // manager would release the item twice and restart the loop.
                 if (!cmd.Terminated)
                 {
-                    OnSequenceCompleted?.Invoke(this);
+                    onSequenceCompleted?.Invoke(this);
                 }
             });
             _sequence.Execute();

@@ -163,16 +163,16 @@ namespace CALLENEX.Quests
         /// Method to push quest event in stack
         /// </summary>
         /// <param name="questEventType">type of quest event</param>
-        /// <param name="eventType">quest event data</param>
+        /// <param name="eventData">quest event data</param>
         /// <param name="location">optional. Location where event happened</param>
-        public void SendEvent(QuestEventType questEventType, BaseDataSO eventType, LocationData location = null) {
+        public void SendEvent(QuestEventType questEventType, BaseDataSO eventData, LocationData location = null) {
             // Events are dropped while nothing is active, and hidden objectives never receive
             // events.
             if (_activeQuests.Count == 0 || questEventType == QuestEventType.HiddenObjective) {
                 return;
             }
 
-            QuestEvent newQuestEvent = new QuestEvent(questEventType, new List<BaseDataSO> { eventType }, location);
+            QuestEvent newQuestEvent = new QuestEvent(questEventType, new List<BaseDataSO> { eventData }, location);
             InternalSendEvent(newQuestEvent);
         }
 
@@ -259,12 +259,12 @@ namespace CALLENEX.Quests
                 _needToSave = true;
             }
 
-            List<QuestEvent> currentQE = _collectedQuestEvents.FindAll(i => CompareQuestEvents(questObjective.TargetEvent, i));
-            if (currentQE.Count == 0) {
+            List<QuestEvent> matchingEvents = _collectedQuestEvents.FindAll(i => CompareQuestEvents(questObjective.TargetEvent, i));
+            if (matchingEvents.Count == 0) {
                 return;
             }
 
-            foreach(QuestEvent e in currentQE)
+            foreach(QuestEvent e in matchingEvents)
             {
                 _collectedQuestEvents.Remove(e);
 
@@ -283,24 +283,24 @@ namespace CALLENEX.Quests
         /// <summary>
         /// First-priority method to check of events collecting. A lot of events types can be uitable for a quest type. This function should determine is this target event matches the quest.
         /// </summary>
-        private bool CompareQuestEvents(QuestEvent qe1, QuestEvent qe2) {
-            if (qe1.EventType != qe2.EventType) {
+        private bool CompareQuestEvents(QuestEvent targetEvent, QuestEvent questEvent) {
+            if (targetEvent.EventType != questEvent.EventType) {
                 return false;
             }
 
-            if (qe1.EventID.Where(i => string.IsNullOrWhiteSpace(i) == false).Except(qe2.EventID).ToList().Count != 0) {
+            if (targetEvent.EventID.Where(i => string.IsNullOrWhiteSpace(i) == false).Except(questEvent.EventID).ToList().Count != 0) {
                 return false;
             }
 
-            if (qe1.Location != qe2.Location)
+            if (targetEvent.Location != questEvent.Location)
             {
-                if (!(qe1.Location == null && qe2.Location == null))
+                if (!(targetEvent.Location == null && questEvent.Location == null))
                 {
-                    if ((qe1.Location != null && qe2.Location == null))
+                    if ((targetEvent.Location != null && questEvent.Location == null))
                     {
                         return true;
                     }
-                    return (qe1.Location == null && qe2.Location != null);
+                    return (targetEvent.Location == null && questEvent.Location != null);
                 }
             }
             return true;
@@ -426,9 +426,9 @@ namespace CALLENEX.Quests
             }
 
             // Collected events that no restored incomplete quest can use are dropped.
-            foreach (QuestEvent collectedEvents in _collectedQuestEvents.ToList()) {
-                if (!activeQuestsRestoredEvents.Any(i => CompareQuestEvents(i, collectedEvents))) {
-                    _collectedQuestEvents.Remove(collectedEvents);
+            foreach (QuestEvent collectedEvent in _collectedQuestEvents.ToList()) {
+                if (!activeQuestsRestoredEvents.Any(i => CompareQuestEvents(i, collectedEvent))) {
+                    _collectedQuestEvents.Remove(collectedEvent);
                 }
             }
         }

@@ -253,7 +253,7 @@ public class UIManager : MonoBehaviour, IMPTService
     /// <summary>
     /// True only while the current window asked for a pause when it was opened.
     /// </summary>
-    public bool HawOpenedPausedWindow => _currentWindow != null && _currentWindow.WindowParams.IsGameNeedPause;
+    public bool HasOpenedPausedWindow => _currentWindow != null && _currentWindow.WindowParams.IsGameNeedPause;
 
     public void ShowAllUI(bool isShow)
     {

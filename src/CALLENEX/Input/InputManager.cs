@@ -326,7 +326,7 @@ namespace CALLENEX.Input
 
 		public void OnSetGameSpeed1()
 		{
-			if (_isBlocked || _uiManager.HawOpenedPausedWindow) {
+			if (_isBlocked || _uiManager.HasOpenedPausedWindow) {
 
 				return;
 			}
@@ -335,7 +335,7 @@ namespace CALLENEX.Input
 		}
 		public void OnSetGameSpeed2()
 		{
-			if (_isBlocked || _uiManager.HawOpenedPausedWindow) {
+			if (_isBlocked || _uiManager.HasOpenedPausedWindow) {
 
 				return;
 			}
@@ -344,7 +344,7 @@ namespace CALLENEX.Input
 		}
 		public void OnSetGameSpeed3()
 		{
-			if (_isBlocked || _uiManager.HawOpenedPausedWindow) {
+			if (_isBlocked || _uiManager.HasOpenedPausedWindow) {
 
 				return;
 			}
@@ -353,7 +353,7 @@ namespace CALLENEX.Input
 		}
 		public void OnPauseGameSpeed()
 		{
-			if (_isBlocked || _uiManager.HawOpenedPausedWindow) {
+			if (_isBlocked || _uiManager.HasOpenedPausedWindow) {
 
 				return;
 			}

@@ -20,7 +20,7 @@ namespace CALLENEX.UI
 
             // Fixed five slots; both the slot list and the preview list must hold at least five
             // entries.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SaveManager.SAVE_SLOTS; i++)
             {
                 _slots[i].Init(this, savePreviewDataList[i]);
             }

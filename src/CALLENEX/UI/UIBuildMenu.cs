@@ -101,7 +101,7 @@ namespace CALLENEX.UI
                 button.OnButtonClick += OnBuildMenuChainButtonClick;
             }
 
-            _questManager.SendEvent(QuestEventType.UI, (BaseDataSO)DataManager.QuestUIEventTypes.OpenBuildMenu, null);
+            _questManager.SendEvent(QuestEventType.UI, DataManager.QuestUIEventTypes.OpenBuildMenu);
 
             var latestTier = GetLatestOpenTier();
 

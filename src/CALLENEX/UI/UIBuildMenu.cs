@@ -171,12 +171,12 @@ namespace CALLENEX.UI
 
         private BaseDataSO GetLatestOpenTier()
         {
-            if (_latestOpen.TryGetValue(_graphData.CurrentLocation, out var latestTier) == false)
+            if (_latestOpen.TryGetValue(_graphData.CurrentLocation, out var latestOpen) == false)
             {
                 return null;
             }
 
-            return latestTier.LatestOpenTier;
+            return latestOpen.LatestOpenTier;
         }
 
         /// <summary>
@@ -219,11 +219,11 @@ namespace CALLENEX.UI
             }
 
             // Open first button if total new in this category
-            var button2 = _chainButtons.FirstOrDefault(i => i.Tier == baseData);
+            var firstTierButton = _chainButtons.FirstOrDefault(i => i.Tier == baseData);
 
-            if (button2 != null)
+            if (firstTierButton != null)
             {
-                OnBuildMenuChainButtonClick(button2);
+                OnBuildMenuChainButtonClick(firstTierButton);
                 return;
             }
 

@@ -156,13 +156,11 @@ namespace CALLENEX.UI
 			// available but unfinished research still greys the button out.
 			var lockedByResearch = CurrentConstruction.UnlockByResearch != null && !_researchManager.IsResearchComplete(CurrentConstruction.UnlockByResearch);
 
-			// Despite its name this is true when the quest is absent or complete, that is, when
-			// the quest does not lock the button.
-			var lockedByQuest = CurrentConstruction.UnlockByQuest == null || (CurrentConstruction.UnlockByQuest != null && CurrentConstruction.UnlockByQuest.IsComplete);
+			var unlockedByQuest = CurrentConstruction.UnlockByQuest == null || (CurrentConstruction.UnlockByQuest != null && CurrentConstruction.UnlockByQuest.IsComplete);
 
 			// The button is clickable only if every cost is covered in this location and neither
 			// the quest nor the research locks it.
-			var isAvailable = CurrentConstruction.CostList.All(cost => _graphData.IsGlobalStuffEnough(_graphData.CurrentLocation, cost)) && lockedByQuest && lockedByResearch == false;
+			var isAvailable = CurrentConstruction.CostList.All(cost => _graphData.IsGlobalStuffEnough(_graphData.CurrentLocation, cost)) && unlockedByQuest && lockedByResearch == false;
 
 			_titleText.color = isAvailable ? ColorHelper.LightUIColor : ColorHelper.ObjectiveColor;
 			_bodyImage.sprite = isAvailable ? _normalBodySprite : _needResearchBodySprite;

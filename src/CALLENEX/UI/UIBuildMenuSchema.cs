@@ -168,8 +168,8 @@ namespace CALLENEX.UI
                     // The arrow sits at the midpoint between the right edge of the supplier and
                     // the left edge of the consumer, and is rotated so its +X axis points at the
                     // consumer.
-                    var direction = (pointStart + pointEnd) / 2;
-                    arrow.position = direction;
+                    var midpoint = (pointStart + pointEnd) / 2;
+                    arrow.position = midpoint;
                     arrow.right = ((Vector3) pointEnd - arrow.position).normalized;
                 });
         }
@@ -203,13 +203,13 @@ namespace CALLENEX.UI
 
                 foreach (var child in constructions)
                 {
-                    var c = GenerateConstructionsTree(child, pinIn.StuffType, depth - 1);
+                    var childTree = GenerateConstructionsTree(child, pinIn.StuffType, depth - 1);
 
                     // A building that supplies several input pins is kept only once under the same
                     // parent, tagged with the first stuff type found for it.
-                    if (node.ChildConstructions.All(i => i.Construction != c.Construction))
+                    if (node.ChildConstructions.All(i => i.Construction != childTree.Construction))
                     {
-                        node.ChildConstructions.Add(c);
+                        node.ChildConstructions.Add(childTree);
                     }
                 }
             }

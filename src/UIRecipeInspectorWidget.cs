@@ -124,9 +124,9 @@ public class UIRecipeInspectorWidget : UIBaseInspectorWidget
     {
         // The efficiency line appears only for resource-zone buildings; other buildings get a
         // colon after the title instead.
-        var t = _baseConstruction is BaseResourceZonesConstruction || _baseConstruction is BaseRenovationResourceZonesConstruction;
-        _efficiencyLocalize.gameObject.SetActive(t); 
-        _titleLocalize.TermSuffix = t ? "" : ":";
+        var isResourceZoneConstruction = _baseConstruction is BaseResourceZonesConstruction || _baseConstruction is BaseRenovationResourceZonesConstruction;
+        _efficiencyLocalize.gameObject.SetActive(isResourceZoneConstruction); 
+        _titleLocalize.TermSuffix = isResourceZoneConstruction ? "" : ":";
         UpdateEfficiency();
     }
     

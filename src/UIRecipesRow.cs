@@ -79,16 +79,16 @@ public class UIRecipesRow : MonoBehaviour
         return allRows.ToList();
     }
 
-    private void InitView(UIStuffShort view, CostElement recipe, ResourceZoneDataSO resourceZoneData)
+    private void InitView(UIStuffShort view, CostElement cost, ResourceZoneDataSO resourceZoneData)
     {
         // A cost with no stuff type is shown as the building's resource zone.
-        if (recipe.Stuff == null)
+        if (cost.Stuff == null)
         {
             view.Init(resourceZoneData);
             return;
         }
 
-        view.Init(recipe);
+        view.Init(cost);
     }
 
     public void SetProgress(float progress)

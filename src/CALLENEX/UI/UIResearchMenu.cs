@@ -102,9 +102,9 @@ namespace CALLENEX.UI
         {
             foreach (CostElement cost in config.Cost)
             {
-                UIStuffRow uIStuffRow = _costList.Find(i => i.SType == cost.Stuff);
+                UIStuffRow uiStuffRow = _costList.Find(i => i.SType == cost.Stuff);
 
-                if (uIStuffRow == null)
+                if (uiStuffRow == null)
                 {
                     // Returning here stops the whole loop, so later cost rows are left without
                     // updates.
@@ -114,12 +114,12 @@ namespace CALLENEX.UI
                 bool isEnough = _graphData.IsGlobalStuffEnough(DataManager.GraphData.CurrentLocation, cost);
                 int stuffValue = _graphData.GlobalStuffStorage[DataManager.GraphData.CurrentLocation.ID][cost.Stuff];
 
-                uIStuffRow.UpdateCount(stuffValue);
+                uiStuffRow.UpdateCount(stuffValue);
 
                 // Rows turn negative-coloured when stock is short of that cost.
                 Color targetColor = isEnough ? ColorHelper.LightUIColor : ColorHelper.NegativeUIColor;
 
-                uIStuffRow.SetColor(targetColor);
+                uiStuffRow.SetColor(targetColor);
             }
         }
 

@@ -39,9 +39,9 @@ namespace CALLENEX.UI
         /// </summary>
         public void EnableByCategory(BaseDataSO enabledTier)
         {
-            bool extractor = DataManager.Constructions.Storages.Contains(TargetConfig) || TargetConfig.ConstructionBehaviourGroup == ConstructionBehaviourGroupType.Pillar || TargetConfig.PinsOut.Count == 0;
+            bool usesOwnName = DataManager.Constructions.Storages.Contains(TargetConfig) || TargetConfig.ConstructionBehaviourGroup == ConstructionBehaviourGroupType.Pillar || TargetConfig.PinsOut.Count == 0;
 
-            if (extractor == false)
+            if (usesOwnName == false)
             {
                 // Resolved lazily on the first call and then reused.
                 _localizationManager ??= ServiceLocator.Current.Get<LocalizationManager>();

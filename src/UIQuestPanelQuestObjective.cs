@@ -36,7 +36,7 @@ public class UIQuestPanelQuestObjective : MonoBehaviour
         _targetObjectiveData = targetObjectiveData;
         _findObjectiveButton.SetActive(_targetObjectiveData.Item1);
         UpdateStyle(objective.IsComplete);
-        // LocTerm receives the params manager, presumably to fill term parameters.
+        // LocTerm also fills the construction parameters of the term on the params manager.
         _descriptionLoc.Term = objective.TargetEvent.LocTerm(_descriptionLocParamsManager);
         _count.text = $"{objective.Amount}/{objective.TargetAmount}";
     }

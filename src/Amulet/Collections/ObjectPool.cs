@@ -11,7 +11,7 @@ namespace Amulet.Collections {
     public class ObjectPool<T> where T : IRecyclable {
         private readonly Queue<T>        _pool;
         private readonly int             _size;
-        private readonly bool            _isIsFixedSize;
+        private readonly bool            _isFixedSize;
         private readonly Func<T>  _createFunc;
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace Amulet.Collections {
             _size          = size;
             _pool          = new Queue<T>(_size);
             _createFunc    = createFunc;
-            _isIsFixedSize = isFixedSize;
+            _isFixedSize   = isFixedSize;
 
             if (fillOnCreate) {
                 FillPool();
@@ -42,7 +42,7 @@ namespace Amulet.Collections {
 
         public void Return(T item) {
             // When a fixed-size pool is full, the returned item is dropped without being reset.
-            if (_isIsFixedSize && _pool.Count >= _size) return;
+            if (_isFixedSize && _pool.Count >= _size) return;
             item.Reset();
             _pool.Enqueue(item);
         }

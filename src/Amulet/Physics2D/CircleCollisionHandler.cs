@@ -96,10 +96,10 @@ namespace Amulet.Physics2D {
             var staticToMovedOffset = movedPos - staticPos;
             var staticToMovedOffsetNormalized = staticToMovedOffset.Normalized();
 
-            var overlapValue = a.GetRadius() + b.GetRadius();
+            var radiusCombined = a.GetRadius() + b.GetRadius();
 
             movedCircle.GameObject.Transform.Position =
-                staticPos + staticToMovedOffsetNormalized * overlapValue;
+                staticPos + staticToMovedOffsetNormalized * radiusCombined;
         }
 
         /// <summary>

@@ -6,9 +6,7 @@ namespace Amulet {
         /// Hours are dropped: 3725 seconds formats as "02:05".
         /// </summary>
         public static string GetParsedTime(float seconds) {
-            var dateTime = TimeSpan.FromSeconds(seconds);
-
-            return dateTime.ToString(@"mm\:ss");
+            return TimeSpan.FromSeconds(seconds).ToString(@"mm\:ss");
         }
     }
 }

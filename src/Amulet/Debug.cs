@@ -60,8 +60,8 @@ namespace Amulet
             primitive.DrawType = DebugDrawType.Circle;
             // Scales tilemap units by 16, so pos (2, 3) with radius 1 becomes (32, 48) with radius
             // 16.
-            primitive.pos1 = pos * 16f;
-            primitive.val1 = radius * 16f;
+            primitive.pos1 = pos * GameConst.PPU;
+            primitive.val1 = radius * GameConst.PPU;
             
             _debugBridge.DrawPrimitive(primitive);
         }

@@ -16,8 +16,8 @@ namespace Amulet.Physics2D {
         public override DebugDrawPrimitive GetDebugDrawPrimitive() {
             return new DebugDrawPrimitive {
                 DrawType = DebugDrawType.Circle,
-                pos1 = _colliderParams.RefTransform.Position * 16f,
-                val1 = _radius * 16f
+                pos1 = _colliderParams.RefTransform.Position * GameConst.PPU,
+                val1 = _radius * GameConst.PPU
             };
         }
 

@@ -96,14 +96,14 @@ namespace Amulet.Extended.Generation
         /// Each entry whose key is at or below the value overwrites the result, so the last
         /// matching entry in enumeration order wins. Keys should be added in ascending order.
         /// </summary>
-        private int GetTileIDByThreshold(float threshold)
+        private int GetTileIDByThreshold(float value)
         {
             var result = 0;
 
-            foreach (var one in _settings.Clip)
+            foreach (var clip in _settings.Clip)
             {
-                if (threshold >= one.Key)
-                    result = one.Value;
+                if (value >= clip.Key)
+                    result = clip.Value;
             }
 
             return result;

@@ -126,7 +126,7 @@ namespace Amulet.Extended.Generation
 
                 float noise = _settings.NoiseGenerator.Get2D(perlinX, perlinY);
 
-                result += Mathf.InverseLerp(0f, 1f, noise) / layer; ;
+                result += Mathf.InverseLerp(0f, 1f, noise) / layer;
 
                 scale /= 2f;
                 layer *= 2f;

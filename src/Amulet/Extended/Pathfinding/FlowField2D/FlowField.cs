@@ -30,8 +30,8 @@ namespace Amulet.Extended.Pathfinding.FlowField2D {
 
         public bool GetNextPoint(Vector2i currPoint, out Vector2i targetPoint) {
             // Returns false when the stored step leaves the point where it is.
-            Vector2i nextPoint = _grid[ToID(currPoint)].BestDirection.Vector;
-            targetPoint = currPoint + nextPoint;
+            Vector2i direction = _grid[ToID(currPoint)].BestDirection.Vector;
+            targetPoint = currPoint + direction;
             return currPoint != targetPoint;
         }
 

@@ -24,6 +24,8 @@ public class BaseResourceZone : BaseGraphEntity
     [SerializeField] private Tilemap _levelOneTilemap;
     [SerializeField] private Tilemap _levelTwoTilemap;
 
+    private Vector3Int _checkNeighborsPos;
+
     public ResourceZoneDataSO Config => _config;
     public Tilemap Tilemap => _tilemap;
     

@@ -37,21 +37,21 @@ namespace CALLENEX.Services
                 return;
             }
 
-            var cache = EnvConfig.GetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE");
+            var cache = EnvConfig.GetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE);
             // The cache is a ';'-separated list, so an ID that is already cached is not added
             // twice.
             if (cache.Split(";").Contains(achievementsData.ID)) return;
             
             // Example: an empty cache plus "a" gives "a"; then adding "b" gives "a;b".
             var newCacheList = cache == string.Empty ? achievementsData.ID : cache + ";" + achievementsData.ID;
-            EnvConfig.SetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE", newCacheList);
+            EnvConfig.SetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE, newCacheList);
         }
         
         // GOOD PRACTICE: when we have free slot - call it to unlock "missed" achievements
         public void UnlockCachedAchievements()
         {
             if (!HasInitedAchievementsService || _dataStorage.AvailableContent != null) return;
-            var cache = EnvConfig.GetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE");
+            var cache = EnvConfig.GetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE);
             // Splitting an empty string would yield one empty ID, so an empty cache returns early.
             if (cache == string.Empty) return;
             
@@ -63,7 +63,7 @@ namespace CALLENEX.Services
             }
             
             // The cache is cleared once every service has been handed the list.
-            EnvConfig.SetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE", string.Empty);
+            EnvConfig.SetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE, string.Empty);
         }
     }
 }

@@ -8,6 +8,6 @@ namespace CALLENEX.Services
         /// <summary>
         /// Consent requires the key to exist and SharingData.Value to equal 0.
         /// </summary>
-        protected bool IsAnalyticsEnabledByUser => EnvConfig.HasPP("CALLENEX_ANALYTICS_ENABLE") && DataManager.Settings.SharingData.Value == 0;
+        protected bool IsAnalyticsEnabledByUser => EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP) && DataManager.Settings.SharingData.Value == 0;
     }
 }

@@ -74,7 +74,7 @@ namespace CALLENEX.UI
         {
             get
             {
-                string key = "CALLENEX_QUEST_PANEL_VIEW_MODE_PREFIX_" + _questsArc.ID.ToUpper();
+                string key = EnvConfig.QUEST_PANEL_VIEW_IS_SHORT_PREFIX + _questsArc.ID.ToUpper();
                 return !EnvConfig.HasPP(key) || !EnvConfig.GetPPBool(key);
             }
         }
@@ -307,7 +307,7 @@ namespace CALLENEX.UI
         public void OnMinimizeClick()
         {
             // The view mode is saved per arc ID, so it is kept across sessions.
-            EnvConfig.SetPPBool("CALLENEX_QUEST_PANEL_VIEW_MODE_PREFIX_" + _questsArc.ID.ToUpper(), true);
+            EnvConfig.SetPPBool(EnvConfig.QUEST_PANEL_VIEW_IS_SHORT_PREFIX + _questsArc.ID.ToUpper(), true);
 
             _fullAnim.Hide(false, delegate
             {
@@ -321,7 +321,7 @@ namespace CALLENEX.UI
 
         public void OnMaximizeClick()
         {
-            EnvConfig.SetPPBool("CALLENEX_QUEST_PANEL_VIEW_MODE_PREFIX_" + _questsArc.ID.ToUpper(), false);
+            EnvConfig.SetPPBool(EnvConfig.QUEST_PANEL_VIEW_IS_SHORT_PREFIX + _questsArc.ID.ToUpper(), false);
 
             _shortAnim.Hide(false, delegate
             {
